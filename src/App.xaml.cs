@@ -1,11 +1,9 @@
-using SysaVan.Models.Sqlite;
 using Syncfusion.Licensing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SysaVan
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
     {
         Conexao classeconexao = new Conexao();

@@ -9,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SysaVan
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CadConfig : ContentPage
 	{
-        public CadConfig ()
-		{
-			InitializeComponent ();
-        }
-
 		/// <summary>
 		/// The fields must be assigned here before btsalvar can read them.
 		/// </summary>

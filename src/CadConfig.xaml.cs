@@ -11,6 +11,14 @@ namespace SysaVan
         string CadastroVazio;
         string codconfig;
         Conexao con = new Conexao();
+        private Entry EditUsuario, EditSenha, EditCodVendedor, Editcaminhoconexao, EditDominioNuvem, EditCaminhoFTP, EditLoginFTP, EditSenhaFTP,
+            EditViagemFinalizada, EditTempoVerificarSincronizacao, EditCodBarrasProprio, EditCodBarrasProprioInicio, EditCodBarrasProprioQuantCopiar,
+            EditAbreTelaQuantBipe, EditVendedorAtualizado, EditOrdemItensNoPedido, EditAceitaItemKitComZero, EditObrigatorioCpfCliente,
+            EditSalvalocalizacaoCliente, EditDataRetorno;
+        private Label LabelDataBkp, LabelDataVerificacaoNuvem, LabelDataUltimoRetorno;
+        private RadioButton RadiButonOrdemNome, RadiButonOrdemData, RadiButonOrdemID, RadiButon59mm, RadiButon80mm, RadiButon80Gmm, RadiButon80GVDTmm,
+            RadiButonDireto, RadiButonCompartilhar, RadiButonSimUtilizarKitPersonal, RadiButonNaoUtilizarKitPersonal, RadiButonTipoLayoutCelular,
+            RadiButonTipoLayoutTablet, RadiButonSimDescontarDespesa, RadiButonNaoDescontarDespesa, RadiButonSimSincronizar, RadiButonNaoSincronizar;
         
         public CadConfig()
         {

@@ -469,7 +469,7 @@ namespace SysaVan
                             // so back navigation does not return to this screen.
                             Navigation.RemovePage(this);
 
-                            await Navigation.PushAsync(new AtualizaNuvemNovo(pedidoselecionado, "N"));
+                            await Navigation.PushAsync(new AtualizaNuvem(pedidoselecionado, "N"));
 
                     }
                     else

@@ -318,7 +318,7 @@ namespace SysaVan
             };
             ListaProdutosFechamento.ItemTapped += SelecionaItemPedidoParaDevOuBrinde;
             ListaProdutosFechamento.SetBinding(ListView.ItemsSourceProperty, new Binding("ItemsDaLista"));
-            ListaProdutosFechamento.ItemTemplate = new DataTemplate(CriaCelulaProduto);
+            ListaProdutosFechamento.ItemTemplate = CriarTemplateItem();
             stackprincipal.Children.Add(ListaProdutosFechamento);
 
             //mensagem de erro

@@ -582,7 +582,7 @@ namespace SysaVan
                 {
                     // With automatic sync on, control passes to the cloud update for this group,
                     // and "P" is passed as its second argument.
-                    await Navigation.PushAsync(new AtualizaNuvemNovo(idrecebmult, "P"));
+                    await Navigation.PushAsync(new AtualizaNuvem(idrecebmult, "P"));
 
                 }
                 else

@@ -74,7 +74,7 @@ namespace SysaVan
                     Navigation.RemovePage(this);
                     // With automatic sync on, the sync screen opens for this order with type "F"
                     // instead of returning to the main screen.
-                    await Navigation.PushAsync(new AtualizaNuvemNovo(pedidoselecionado, "F"));
+                    await Navigation.PushAsync(new AtualizaNuvem(pedidoselecionado, "F"));
                 }
                 else
                 {

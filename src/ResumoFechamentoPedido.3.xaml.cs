@@ -271,7 +271,7 @@ namespace SysaVan
                 BackgroundColor = Color.White
             };
             listaprodutos.SetBinding(ListView.ItemsSourceProperty, new Binding("ItemsDaLista"));
-            listaprodutos.ItemTemplate = new DataTemplate(new ModeloItemProduto { root = this }.LoadDataTemplate);
+            listaprodutos.ItemTemplate = new DataTemplate(CriarCelulaItem);
             stackPrincipal.Children.Add(listaprodutos);
 
             //***********Totais***********

@@ -7,7 +7,6 @@ using Rg.Plugins.Popup.Services;
 
 namespace SysaVan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumoFechamentoPedido : ContentPage
     {
         /// <summary>

@@ -24,6 +24,14 @@ namespace SysaVan
         string nomecliente;
         double totalreceber;
         double totalcompepino;
+        private Label LabelTituloPedido, labelpedido, labelnomecliente, barraresultado, labeltotalvenda, labelcomissao, labeltotalliquido, labeltotalpepino, labeltotalcompepino;
+        private StackLayout stackbotoesparacobranca, stackpedido, stackresumo, stackpgto, stackmenu, stackbttodos, stackbtvendidos, stackbtdevolvidos, StackDadosPepino;
+        private Frame framepedido, frameresumo, framepagamento, framemenu;
+        private Button btpedido, btresumotitulo, btpagamentos, btmenu, bttodos, btvendidos, btdevolvidos, btvoltarnomeframe, btresumo;
+        private ActivityIndicator gif_aguarde;
+        private ListView listaprodutos;
+        private RadioButton RadiButonSimUtilizarPepino, RadiButonNaoUtilizarPepino;
+        private ImageButton btimprimircompartilhar, btresumoframe;
 
         public ResumoFechamentoPedido(string idpedido, double totalvenda, double valorcomissao, double totalliquido, string nomecli)
         {

@@ -439,7 +439,7 @@ namespace SysaVan
 							// back skips this order. This happens inside the loop, so each
 							// matching order row repeats it.
 							Navigation.RemovePage(this);
-							await Navigation.PushAsync(new AtualizaNuvemNovo(codpedidoselecionado, "T"));
+							await Navigation.PushAsync(new AtualizaNuvem(codpedidoselecionado, "T"));
 						}
 					}
 				}

@@ -4,7 +4,6 @@ namespace SysaVan
     using Xamarin.Forms.Internals;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TabConfirmaPedido : TabbedPage
     {
         /// <summary>
@@ -792,6 +791,52 @@ namespace SysaVan
                     }
                 }
             };
+        }
+
+        /// <summary>
+        /// The product row of TabConfirmaPedido.xaml, which stays out of the build, built in code.
+        /// </summary>
+        private sealed class nf
+        {
+            internal object[] parentValues;
+            internal TabConfirmaPedido root;
+
+            internal object LoadDataTemplate()
+            {
+                Label Rotulo(string campo, Color cor, NamedSize tamanho, double largura = -1, double altura = -1)
+                {
+                    var rotulo = new Label { TextColor = cor, FontSize = Device.GetNamedSize(tamanho, typeof(Label)), WidthRequest = largura, HeightRequest = altura };
+                    rotulo.SetBinding(Label.TextProperty, campo);
+                    return rotulo;
+                }
+                StackLayout Coluna(string titulo, string valor, Color cor) => new StackLayout
+                {
+                    Padding = new Thickness(0, 0, 10, 0),
+                    Children =
+                    {
+                        new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center, Children = { Rotulo(titulo, cor, NamedSize.Small, 30) } },
+                        new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center, Children = { Rotulo(valor, cor, NamedSize.Small, 30) } }
+                    }
+                };
+                StackLayout Botao(string imagem, string comando, Color fundo, double largura)
+                {
+                    var botao = new ImageButton { BackgroundColor = fundo, Source = imagem, VerticalOptions = LayoutOptions.FillAndExpand, WidthRequest = largura };
+                    botao.SetBinding(ImageButton.CommandProperty, comando);
+                    return new StackLayout { WidthRequest = 55, BackgroundColor = fundo, Children = { botao } };
+                }
+                var descricao = Rotulo("DescricaoProduto", Color.Black, NamedSize.Small, altura: 30);
+                descricao.Padding = new Thickness(0, -5, 0, 0);
+                var produto = new StackLayout { HorizontalOptions = LayoutOptions.StartAndExpand, Children = { Rotulo("codigobarras", Color.Black, NamedSize.Micro, altura: 15), descricao } };
+                var quantidades = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    HorizontalOptions = LayoutOptions.EndAndExpand,
+                    Children = { Coluna("TituloBri", "Brinde", Color.DarkRed), Coluna("TituloEnt", "QuantConfirmada", Color.Red), Botao("add2.png", "AddConfirmacao", Color.White, -1), Botao("sub2.png", "SubtraiConfirmacao", Laranja, 55) }
+                };
+                var grid = new Grid { Children = { new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.Center, Padding = new Thickness(10, 0, 0, 0), Children = { produto, quantidades } } } };
+                grid.SetBinding(VisualElement.BackgroundColorProperty, "CorFundo");
+                return new ViewCell { View = grid };
+            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Services;
-using SysaVan.modals;
 using SysaVan.ViewModel;
 using System;
 using System.Linq;
@@ -523,7 +522,7 @@ namespace SysaVan
                             // reached again for a transferred order.
                             Navigation.RemovePage(this);
 
-                            await Navigation.PushAsync(new AtualizaNuvemNovo(codpedidoselecionado, "T"));
+                            await Navigation.PushAsync(new AtualizaNuvem(codpedidoselecionado, "T"));
                         }
                     }
                 }

@@ -161,7 +161,7 @@ namespace SysaVan
                     // This page is removed before the sync page is pushed, so going back skips
                     // this screen. If several rows share this id, this runs once for each row.
                     Navigation.RemovePage(this);
-                    await Navigation.PushAsync(new AtualizaNuvemNovo(idpedidoselecionado, "T"));
+                    await Navigation.PushAsync(new AtualizaNuvem(idpedidoselecionado, "T"));
                 }
             }
             else

@@ -1,6 +1,5 @@
 using FirebirdSql.Data.FirebirdClient;
 using Newtonsoft.Json;
-using SysaVan.View;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using SysaVan.Models;
 using Xamarin.Forms;
-using SysaVan.View.ViewPedido;
 
 
 namespace SysaVan.ViewModel

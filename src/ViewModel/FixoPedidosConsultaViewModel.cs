@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using SysaVan.Models;
 using Xamarin.Forms;
-using SysaVan.View.ViewPedido;
 using Newtonsoft.Json;
 using System.Net.Http;
 

@@ -1,0 +1,62 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Input;
+using Shiny.BluetoothLE;
+using Xamarin.Forms;
+
+namespace SysaVan.ViewModel
+{
+    /// <summary>
+    /// Bluetooth printer picker of ConfigImpressora: "Scan" lists the printers in reach, "Stop"
+    /// ends the scan, and the printer tapped becomes the app's selected printer.
+    /// </summary>
+    public class MainPageViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        string origem;
+        bool isscanning;
+        IPeripheral selectedperipheral;
+
+        public ObservableCollection<IPeripheral> Peripherals { get; } = new ObservableCollection<IPeripheral>();
+        public ICommand GetDeviceListCommand { get; }
+
+        public MainPageViewModel(string origem)
+        {
+            this.origem = origem;
+            GetDeviceListCommand = new Command(() =>
+            {
+                IsScanning = !IsScanning;
+                if (IsScanning)
+                {
+                    foreach (var peripheral in StandInPrinters.All.Where(p => !Peripherals.Any(x => x.Uuid == p.Uuid)))
+                    {
+                        Peripherals.Add(peripheral);
+                    }
+                }
+            });
+        }
+
+        public bool IsScanning
+        {
+            get => isscanning;
+            set { isscanning = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsScanning))); }
+        }
+
+        public IPeripheral SelectedPeripheral
+        {
+            get => selectedperipheral;
+            set
+            {
+                selectedperipheral = value;
+                if (value != null)
+                {
+                    DadosGlobal.impressoraselecionada = value;
+                    DadosGlobal.nomeimpressoraselecionada = value.Name;
+                }
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedPeripheral)));
+            }
+        }
+    }
+}
