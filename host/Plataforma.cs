@@ -184,6 +184,7 @@ namespace SysaVan.Host
                 while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(false);
                 App = new SysaVan.App();
                 Application.Current = App;
+                if (App.MainPage is NavigationPage nav) Tela.Transicoes(nav);
                 App.SendStart();
             }, null);
             Espera();
@@ -197,15 +198,18 @@ namespace SysaVan.Host
             string resposta = null;
             Laco.Send(_ => resposta = Tela.Executa(linha), null);
             Espera();
-            string tela = null;
-            Laco.Send(_ => tela = Tela.Mostra(), null);
-            return resposta == null ? tela : resposta + "\n" + tela;
+            return resposta == null ? Mostra() : resposta + "\n" + Mostra();
         }
 
+        /// <summary>The screen, with what the phone did outside the app since the last look (» lines).</summary>
         public string Mostra()
         {
             string tela = null;
-            Laco.Send(_ => tela = Tela.Mostra(), null);
+            Laco.Send(_ =>
+            {
+                tela = Tela.Mostra() + string.Concat(Avisos.Select(a => "\n» " + a));
+                Avisos.Clear();
+            }, null);
             return tela;
         }
 
@@ -291,12 +295,14 @@ namespace SysaVan.Host
         sealed class Relogio : Ticker
         {
             readonly LacoPrincipal laco;
-            bool ligado;
+            bool ligado, rodando;
             public Relogio(LacoPrincipal laco) { this.laco = laco; }
             protected override void EnableTimer()
             {
                 ligado = true;
-                laco.Cronometra(TimeSpan.FromMilliseconds(16), () => { if (ligado) SendSignals(); return ligado; });
+                if (rodando) return;
+                rodando = true;
+                laco.Cronometra(TimeSpan.FromMilliseconds(16), () => { if (ligado) SendSignals(); return rodando = ligado; });
             }
             protected override void DisableTimer() => ligado = false;
         }

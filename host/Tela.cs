@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace SysaVan.Host
@@ -14,7 +15,7 @@ namespace SysaVan.Host
         readonly Telefone telefone;
         Page topoAnterior;
         readonly List<(ListView lista, int indice, Cell celula)> linhas = new List<(ListView, int, Cell)>();
-        readonly List<(Element elemento, string nome)> vistos = new List<(Element, string)>();
+        readonly List<(Element elemento, string nome, int item)> vistos = new List<(Element, string, int)>();
 
         public Tela(Telefone telefone) { this.telefone = telefone; }
 
@@ -47,13 +48,27 @@ namespace SysaVan.Host
 
         static Page Visivel(Page pagina) => pagina is TabbedPage abas ? abas.CurrentPage ?? pagina : pagina;
 
+        /// <summary>The NavigationPage's push and pop requests end on a later turn of the loop, as an animated transition does.</summary>
+        public void Transicoes(NavigationPage nav)
+        {
+            EventHandler<Xamarin.Forms.Internals.NavigationRequestedEventArgs> transicao = (o, a) =>
+            {
+                var fim = new TaskCompletionSource<bool>();
+                telefone.Laco.Enfileira(() => fim.SetResult(true));
+                a.Task = fim.Task;
+            };
+            nav.PushRequested += transicao;
+            nav.PopRequested += transicao;
+            nav.PopToRootRequested += transicao;
+        }
+
         /// <summary>After every main-loop action: the page that came on top is shown, as the platform does.</summary>
         public void Acompanha()
         {
             var topo = Topo();
             if (topo == null) return;
             var visivel = Visivel(topo);
-            foreach (var p in new[] { topo, visivel }) p.IsPlatformEnabled = true;
+            foreach (var p in new[] { telefone.App.MainPage, topo, visivel }) p.IsPlatformEnabled = true;
             if (visivel == topoAnterior) return;
             topoAnterior?.SendDisappearing();
             topoAnterior = visivel;
@@ -75,8 +90,6 @@ namespace SysaVan.Host
                 foreach (var n in Nomes(abas.CurrentPage)) nomes[n.Key] = n.Value;
             }
             Anda(Visivel(topo), nomes, s, null);
-            foreach (var aviso in telefone.Avisos) s.AppendLine("» " + aviso);
-            telefone.Avisos.Clear();
             if (telefone.Perguntas.Count > 0) s.AppendLine(">> " + telefone.Perguntas[0].Texto);
             return s.ToString().TrimEnd();
         }
@@ -96,7 +109,7 @@ namespace SysaVan.Host
         {
             if (e is VisualElement v && !v.IsVisible) return;
             nomes.TryGetValue(e, out var nome);
-            vistos.Add((e, nome));
+            vistos.Add((e, nome, linha == null ? -1 : linhas.Count));
             var n = nome == null ? "" : " #" + nome;
             var off = e is VisualElement ve && !ve.IsEnabled ? " (desativado)" : "";
             string texto = e switch
@@ -202,13 +215,13 @@ namespace SysaVan.Host
             }
         }
 
+        // A control by its text, x:Name or image file; "<text> <n>" also finds it in list item n.
         string Toca(string alvo)
         {
             Mostra();
-            var achado = vistos.FirstOrDefault(v => v.elemento is Button b && b.Text == alvo).elemento
-                ?? vistos.FirstOrDefault(v => v.nome == alvo).elemento
-                ?? vistos.FirstOrDefault(v => v.elemento is Button b && string.Equals(b.Text?.Trim(), alvo, StringComparison.CurrentCultureIgnoreCase)).elemento
-                ?? vistos.FirstOrDefault(v => v.elemento is Label l && l.Text == alvo && Toque(l) != null).elemento;
+            var achado = Acha(alvo, -1);
+            var fim = alvo.LastIndexOf(' ');
+            if (achado == null && fim > 0 && int.TryParse(alvo.Substring(fim + 1), out var item)) achado = Acha(alvo.Substring(0, fim), item);
             if (achado == null) return "(não há " + alvo + " na tela)";
             if (achado is VisualElement ve && !ve.IsEnabled) return "(" + alvo + " está desativado)";
             if (achado is IButtonController botao)
@@ -220,6 +233,16 @@ namespace SysaVan.Host
             else if (achado is View vista && Toque(vista) is TapGestureRecognizer toque) toque.SendTapped(vista);
             else return "(" + alvo + " não é tocável)";
             return null;
+        }
+
+        Element Acha(string alvo, int item)
+        {
+            var aqui = vistos.Where(v => item < 0 || v.item == item).ToList();
+            return aqui.FirstOrDefault(v => v.elemento is Button b && b.Text == alvo).elemento
+                ?? aqui.FirstOrDefault(v => v.nome == alvo).elemento
+                ?? aqui.FirstOrDefault(v => v.elemento is Button b && string.Equals(b.Text?.Trim(), alvo, StringComparison.CurrentCultureIgnoreCase)).elemento
+                ?? aqui.FirstOrDefault(v => v.elemento is ImageButton ib && (ib.Source as FileImageSource)?.File == alvo).elemento
+                ?? aqui.FirstOrDefault(v => v.elemento is Label l && l.Text == alvo && Toque(l) != null).elemento;
         }
 
         static TapGestureRecognizer Toque(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();

@@ -21,7 +21,7 @@ namespace SysaVan
 
         public Task<bool> StartJob()
         {
-            if (Conexao.TempoOciosoAtivo && DateTime.Now - Conexao.TempoOciosoAtivadoEm >= Interval)
+            if (Conexao.TempoOciosoAtivo)
             {
                 new Conexao().ZeraValorNovosPedidosSemFechar();
                 Process.GetCurrentProcess().Kill();

@@ -344,7 +344,9 @@ namespace SysaVan
             }
             catch
             {
-
+                await DisplayAlert("Atenção!!!", "Falha Na Consulta", "OK");
+                gif_aguarde.IsRunning = false;
+                gif_aguarde.IsVisible = false;
             }
         }
         async void clickbotaovoltar(object sender, System.EventArgs args)

@@ -66,6 +66,7 @@ namespace SysaVan
                     data.quantalterada = 0;
                     data.quantbrinde = 0;
                     data.novoremarcacao = "SIM";
+                    data.descricaoproduto = nomeprod;
                     con.consqlite.Insert(data);
                     await Navigation.PushAsync(new TabConfirmaPedido(idpedidoativo, nomecli, "0"));
                 }
@@ -140,8 +141,8 @@ namespace SysaVan
                     itenskit.codbarras = codbarrasparakit;
                     //inserindo o registro no banco de dados
                     con.consqlite.Insert(itenskit);
-                    // The kit page is reopened in edit mode for the same Firebird kit id.
-                    await Navigation.PushAsync(new CadKitPersonalizado("EDITADO",idkitnovo));
+                    // The kit page is reopened in edit mode for the same kit.
+                    await Navigation.PushAsync(new CadKitPersonalizado("EDITADO",idkitsqlite));
                 }
             }
         }

@@ -253,6 +253,18 @@ namespace SysaVan
         }
 
 
+        async private void clickbotaohabilitablocovaloresresumo(object sender, System.EventArgs args)
+        {
+            con.AbrirConSqLite();
+            con.consqlite.CreateTable<config_sistema>();
+            foreach (var up in con.consqlite.Query<config_sistema>("select * from config_sistema").ToList())
+            {
+                up.ResumoBlocoValoresVisivel = up.ResumoBlocoValoresVisivel == "SIM" ? "NAO" : "SIM";
+                con.consqlite.Update(up);
+                await DisplayAlert("Atenção", "Bloco Valores Resumo " + (up.ResumoBlocoValoresVisivel == "SIM" ? "Ativado!" : "Desativado!"), "OK");
+            }
+        }
+
         private void clickbotaoacessorestrito(object sender, System.EventArgs args)
         {
             Stackloginrestrito.IsVisible = true;

@@ -301,13 +301,13 @@ namespace SysaVan
                 valordeposito = valordeposito * 100;
 
 
-                EditDinheiro.Text = valordinheiro.ToString();
+                EditDinheiro.Text = valordinheiro.ToString("0");
 
-                EditCheque.Text = valorcheque.ToString();
+                EditCheque.Text = valorcheque.ToString("0");
 
-                EditCartao.Text = valorcartao.ToString();
+                EditCartao.Text = valorcartao.ToString("0");
 
-                EditDeposito.Text = valordeposito.ToString();
+                EditDeposito.Text = valordeposito.ToString("0");
             }
 
             atualizavalorrestante();

@@ -392,7 +392,7 @@ namespace SysaVan
 
                 // The kit screen is reopened in "EDITADO" mode for the same kit, and the popup is
                 // closed after that.
-                await Navigation.PushAsync(new CadKitPersonalizado("EDITADO", idkitnovo));
+                await Navigation.PushAsync(new CadKitPersonalizado("EDITADO", idkitsqlite));
                 gif_aguarde.IsRunning = false;
                 gif_aguarde.IsVisible = false;
                 await PopupNavigation.Instance.PopAsync(true);

@@ -42,10 +42,10 @@ namespace SysaVan
                 ValorCartaoVendedorInicial = post.Cartao * 100;
                 ValorDepositoVendedorInicial = post.Deposito * 100;
 
-                EditDinheiroVendedor.Text = ValorDinheiroVendedorInicial.ToString();
-                EditChequeVendedor.Text = ValorChequeVendedorInicial.ToString();
-                EditCartaoVendedor.Text = ValorCartaoVendedorInicial.ToString();
-                EditDepositoVendedor.Text = ValorDepositoVendedorInicial.ToString();
+                EditDinheiroVendedor.Text = ValorDinheiroVendedorInicial.ToString("0");
+                EditChequeVendedor.Text = ValorChequeVendedorInicial.ToString("0");
+                EditCartaoVendedor.Text = ValorCartaoVendedorInicial.ToString("0");
+                EditDepositoVendedor.Text = ValorDepositoVendedorInicial.ToString("0");
             }
 
             // This runs even when no row exists, so the remaining value is recalculated from the

@@ -189,8 +189,88 @@ namespace SysaVan
             }
         }
 
+        /// <summary>
+        /// Builds the closed-order receipt for 59 mm paper: the same content as the 80 mm one,
+        /// with each sold product and its quantity on separate lines.
+        /// </summary>
         void comprovantefechamento59linhas()
         {
+            calculacontarecebercliente();
+            using (SQLite.SQLiteConnection consqlite = new SQLite.SQLiteConnection(classeconexao.bancosqlite))
+            {
+                consqlite.CreateTable<Conexao.config_sistema>();
+                foreach (Conexao.config_sistema consultar in consqlite.Query<Conexao.config_sistema>("select * from config_sistema").ToList())
+                {
+                    nomevendedornosistema = consultar.nomevendedor;
+                }
+                consqlite.CreateTable<Conexao.pedido>();
+                foreach (Conexao.pedido consultarpedido in consqlite.Query<Conexao.pedido>("select * from pedido where idpedidofirebird = ?", codpedidoselecionado).ToList())
+                {
+                    idclientenosqlite = consultarpedido.idcliente.ToString();
+                    TotalDaVendaBruta = consultarpedido.totalvenda + consultarpedido.valorcomissao;
+                    comissaocliente = consultarpedido.valorcomissao;
+                    valortotaldopedidoparaacertar = consultarpedido.totalvenda;
+                    ComprovanteFechamentoDinheiro = consultarpedido.totaldinheiro;
+                    ComprovanteFechamentoCheque = consultarpedido.totalcheque;
+                    ComprovanteFechamentoCartao = consultarpedido.totalcartao;
+                    ComprovanteFechamentoDeposito = consultarpedido.totaldeposito;
+                    ComprovanteFechamentoPepino = consultarpedido.totalpepino;
+                }
+                consqlite.CreateTable<Conexao.clientes>();
+                foreach (Conexao.clientes consultarnomecliente in consqlite.Query<Conexao.clientes>("select * from clientes where Id = ?", idclientenosqlite).ToList())
+                {
+                    nomeclientenopedido = consultarnomecliente.nome;
+                }
+                textodocomprovantefechamento = nomedaempresa + System.Environment.NewLine +
+                    "FECHAMENTO PEDIDO" + System.Environment.NewLine +
+                    "Vendedor:" + nomevendedornosistema + System.Environment.NewLine +
+                    "Pedido: " + codpedidoselecionado + System.Environment.NewLine +
+                    nomeclientenopedido + System.Environment.NewLine +
+                    "----Items Vendidos----" + System.Environment.NewLine +
+                    "Produto" + System.Environment.NewLine +
+                    "Quant" + System.Environment.NewLine +
+                    "---------------------";
+
+                consqlite.CreateTable<Conexao.itenspedido>();
+                foreach (Conexao.itenspedido itenspedidotextos in consqlite.Query<Conexao.itenspedido>("select * from itenspedido i " +
+                    "join produto p on i.idproduto = p.idprodutofirebird " +
+                    "where i.idpedido = ? order by p.descricao", codpedidoselecionado).ToList())
+                {
+                    string textopraimportpedidoentrada = " ";
+                    consqlite.CreateTable<Conexao.produto>();
+                    foreach (Conexao.produto setarint in consqlite.Query<Conexao.produto>("select * from produto where idprodutofirebird = " + itenspedidotextos.idproduto).ToList())
+                    {
+                        textopraimportpedidoentrada = setarint.descricao;
+                        consqlite.CreateTable<Conexao.gradeproduto>();
+                        foreach (Conexao.gradeproduto consultagrade in consqlite.Query<Conexao.gradeproduto>("select * from gradeproduto where idgradefirebird = " + itenspedidotextos.idgrade).ToList())
+                        {
+                            textopraimportpedidoentrada = consultagrade.codbarras + " - " + textopraimportpedidoentrada + " " + consultagrade.tamanhoprod;
+                        }
+                    }
+                    if (itenspedidotextos.quantvendida > 0)
+                    {
+                        textodocomprovantefechamento = textodocomprovantefechamento + System.Environment.NewLine + textopraimportpedidoentrada + System.Environment.NewLine +
+                            "Quant.: " + itenspedidotextos.quantvendida.ToString();
+                    }
+                }
+
+                totalreceber += ComprovanteFechamentoPepino;
+
+                textodocomprovantefechamento = textodocomprovantefechamento + System.Environment.NewLine +
+                    "---------------------" + System.Environment.NewLine +
+                    "Total Venda : " + TotalDaVendaBruta.ToString("C") + System.Environment.NewLine +
+                    "Total Comissao : " + comissaocliente.ToString("C") + System.Environment.NewLine +
+                    "Total Liquido : " + valortotaldopedidoparaacertar.ToString("C") + System.Environment.NewLine +
+                    "Forma Do Recebimento : " + System.Environment.NewLine +
+                    "Dinheiro : " + ComprovanteFechamentoDinheiro.ToString("C") + System.Environment.NewLine +
+                    "Cheque : " + ComprovanteFechamentoCheque.ToString("C") + System.Environment.NewLine +
+                    "Cartão : " + ComprovanteFechamentoCartao.ToString("C") + System.Environment.NewLine +
+                    "Deposito : " + ComprovanteFechamentoDeposito.ToString("C") + System.Environment.NewLine +
+                    "Pepino : " + ComprovanteFechamentoPepino.ToString("C") + System.Environment.NewLine +
+                    "---------------------" + System.Environment.NewLine +
+                    "Total Pepinos Em Aberto" + System.Environment.NewLine +
+                    totalreceber.ToString("C");
+            }
         }
         /// <summary>
         /// Builds the closed-order receipt for 80 mm paper: items sold, gross, commission, net,
@@ -499,8 +579,34 @@ namespace SysaVan
             }
         }
 
+        /// <summary>
+        /// Keeps the amounts typed so far as this order's payments, so the Pgto tab comes back
+        /// filled, then asks for a Pix of what is still owed.
+        /// </summary>
         private async void GerarPix(object sender, EventArgs args)
         {
+            deletapgtoexistentes();
+            using (SQLite.SQLiteConnection consqlite = new SQLite.SQLiteConnection(classeconexao.bancosqlite, true))
+            {
+                int numeropedido = Convert.ToInt32(codpedidoselecionado);
+                if (valordinheiro > 0)
+                {
+                    consqlite.Insert(new Conexao.dinheiro { valor = valordinheiro, numeroorigem = numeropedido, origem = "PEDIDO", numerodestino = numeropedido, destino = "PEDIDO", dataregistro = DateTime.Today });
+                }
+                if (valorcheque > 0)
+                {
+                    consqlite.Insert(new Conexao.cheque { valor = valorcheque, numeroorigem = numeropedido, origem = "PEDIDO", dataregistro = DateTime.Today });
+                }
+                if (valorcartao > 0)
+                {
+                    consqlite.Insert(new Conexao.cartaobancario { valor = valorcartao, numeroorigem = numeropedido, origem = "PEDIDO", dataregistro = DateTime.Today });
+                }
+                if (valordeposito > 0)
+                {
+                    consqlite.Insert(new Conexao.depositobancario { valor = valordeposito, numeroorigem = numeropedido, origem = "PEDIDO", dataregistro = DateTime.Today });
+                }
+            }
+            await Navigation.PushAsync(new GeradorDePix("PEDIDO", codpedidoselecionado, valordiferenca, nomeclientenopedido));
         }
 
 

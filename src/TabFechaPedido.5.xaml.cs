@@ -179,6 +179,8 @@ namespace SysaVan
                     }
                 }
             };
+            // GeradorDePix comes back straight to this tab ("2"), so it needs the totals too.
+            TabPagamento.Appearing += AtualizaTotais;
 
             TabMenu = new ContentPage
             {

@@ -665,7 +665,7 @@ namespace SysaVan
         /// </summary>
         private void verificapedidospepinonovo()
         {
-            string consulta = "select * from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'PEPINO'";
+            string consulta = "select p.* from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'PEPINO'";
 
 
             con.AbrirConSqLite();
@@ -805,7 +805,7 @@ namespace SysaVan
         {
             // The inner join drops orders whose client row is missing locally, so such orders are
             // never checked.
-            string consulta = "select * from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'TRANSFERIDO'";
+            string consulta = "select p.* from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'TRANSFERIDO'";
 
 
             con.AbrirConSqLite();
@@ -889,7 +889,7 @@ namespace SysaVan
         /// </summary>
         private void verificapedidosNovos()
         {
-            string consulta = "select * from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'DIGITADO' and p.status like 'CONFIRMADO'";
+            string consulta = "select p.* from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'DIGITADO' and p.status like 'CONFIRMADO'";
 
 
             con.AbrirConSqLite();
@@ -994,7 +994,7 @@ namespace SysaVan
         /// </summary>
         private void verificapedidosfechados()
         {
-            string consulta = "select * from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'FECHADO'";
+            string consulta = "select p.* from pedido as p inner join clientes as c on p.idcliente = c.Id where p.origem_ao_importar like 'CONFIRMADO' and p.status like 'FECHADO'";
 
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.pedido>();

@@ -15,7 +15,6 @@ namespace SysaVan.ViewModel
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        string origem;
         bool isscanning;
         IPeripheral selectedperipheral;
 
@@ -24,7 +23,6 @@ namespace SysaVan.ViewModel
 
         public MainPageViewModel(string origem)
         {
-            this.origem = origem;
             GetDeviceListCommand = new Command(() =>
             {
                 IsScanning = !IsScanning;
