@@ -162,8 +162,9 @@ namespace SysaVan.Host
         public Telefone(string home = null)
         {
             if (home != null) Environment.SetEnvironmentVariable("HOME", home);
-            // The app's own folder: MyDocuments is $HOME/Documents here, and only once it exists.
+            // The app's own folders: MyDocuments is $HOME/Documents here, and only once it exists.
             Dados = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify)).FullName;
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify));
             var cultura = new CultureInfo("pt-BR");
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = cultura;
             Laco.Erro = e => { Erros.Add(e); Avisa("ERRO na app: " + e.GetType().Name + ": " + e.Message); Console.Error.WriteLine(e); };
@@ -329,9 +330,7 @@ namespace SysaVan.Host
         {
             public void SaveAndView(string fileName, string contentType, MemoryStream stream)
             {
-                var pasta = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                Directory.CreateDirectory(pasta);
-                var arquivo = Path.Combine(pasta, fileName);
+                var arquivo = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
                 File.WriteAllBytes(arquivo, stream.ToArray());
                 Avisa("abre " + contentType + ": " + arquivo);
             }

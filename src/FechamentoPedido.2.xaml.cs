@@ -337,7 +337,7 @@ namespace SysaVan
                     if (itenspedido.quantvendida > 0)
                     { //dev com qunatidade comprada
 
-                        BindingContext = new ProdutosFechamentoViewModel(codpedidoselecionado, EditPesquisaproduto.Text, "", "", "1");
+                        BindingContext = new ProdutosFechamentoViewModel(codpedidoselecionado, EditPesquisaproduto.Text, "", "codigo", "1");
                         EditPesquisaproduto.Text = ""; //Limpa a caixa de pesquisa
                         EditPesquisaproduto.Focus();
 
@@ -348,7 +348,7 @@ namespace SysaVan
                     }
                 }
             }
-            // An unknown code still refreshes the list with the same arguments, so the list is
+            // An unknown code still refreshes the list, as a description search, so the list is
             // rebuilt even on a miss.
             if (achei == "NAO")
             {
@@ -388,7 +388,7 @@ namespace SysaVan
                         if (itenspedido.quantvendida > 0)
                         { //dev com qunatidade comprada
 
-                            BindingContext = new ProdutosFechamentoViewModel(codpedidoselecionado, valordaentry, "", "", "1");
+                            BindingContext = new ProdutosFechamentoViewModel(codpedidoselecionado, valordaentry, "", "codigo", "1");
                             EditPesquisaproduto.Text = ""; //Limpa a caixa de pesquisa
                             EditPesquisaproduto.Focus();
 

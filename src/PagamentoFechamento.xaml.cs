@@ -241,10 +241,10 @@ namespace SysaVan
             ValorCartaoInicial *= 100;
             ValorDepositoInicial *= 100;
 
-            EditDinheiro.Text = ValorDinheiroInicial.ToString();
-            EditCheque.Text = ValorChequeInicial.ToString();
-            EditCartao.Text = ValorCartaoInicial.ToString();
-            EditDeposito.Text = ValorDepositoInicial.ToString();
+            EditDinheiro.Text = ValorDinheiroInicial.ToString("0");
+            EditCheque.Text = ValorChequeInicial.ToString("0");
+            EditCartao.Text = ValorCartaoInicial.ToString("0");
+            EditDeposito.Text = ValorDepositoInicial.ToString("0");
 
             atualizavalorrestante();
         }

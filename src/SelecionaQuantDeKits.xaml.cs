@@ -141,8 +141,7 @@ namespace SysaVan
 
         /// <summary>
         /// Subtracts the kits used from quant_kit_na_carga and records one usage history row with
-        /// the order number. In add-to-existing mode numeronovopedido is still 0 here, so the
-        /// history row stores 0.
+        /// the order number.
         /// </summary>
         void marcakitpersonalizadocomoutilizado(Int32 idkit)
         {
@@ -559,6 +558,7 @@ namespace SysaVan
 
         async void AddKitPersonalNoPedidoNovo()
         {
+            numeronovopedido = Convert.ToInt32(codpedaddkitpersonal);
             using (SQLite.SQLiteConnection classeconexao2 = new SQLite.SQLiteConnection(classeconexao.bancosqlite))
             {
                 classeconexao2.CreateTable<Conexao.kit_personalizados>();

@@ -379,10 +379,10 @@ namespace SysaVan
 			ValorChequeInicial *= 100d;
 			ValorCartaoInicial *= 100d;
 			ValorDepositoInicial *= 100d;
-			EditDinheiro.Text = ValorDinheiroInicial.ToString();
-			EditCheque.Text = ValorChequeInicial.ToString();
-			EditCartao.Text = ValorCartaoInicial.ToString();
-			EditDeposito.Text = ValorDepositoInicial.ToString();
+			EditDinheiro.Text = ValorDinheiroInicial.ToString("0");
+			EditCheque.Text = ValorChequeInicial.ToString("0");
+			EditCartao.Text = ValorCartaoInicial.ToString("0");
+			EditDeposito.Text = ValorDepositoInicial.ToString("0");
 			// This runs from the constructor, so the remaining balance shown uses whatever
 			// total-to-settle value has been set at that point.
 			atualizavalorrestante();

@@ -211,7 +211,7 @@ namespace SysaVan
                             "Dados Do Pedido :" + codigopedido + Environment.NewLine +
                             idClienteNoPedido + nomeclientenopedido + Environment.NewLine +
                             cliente1.Telefone + " / " + cliente1.celular + Environment.NewLine +
-                            "CPF : " + cliente1.cpf + cliente1.numero + Environment.NewLine +
+                            "CPF : " + cliente1.cpf + Environment.NewLine +
                             "Endereco : " + Environment.NewLine +
                             cliente1.endereco + " - " + cliente1.numero + Environment.NewLine +
                             cliente1.bairro + "/" + cliente1.cidade + Environment.NewLine +
@@ -228,7 +228,7 @@ namespace SysaVan
                         // The backup section is wrapped in the control characters \x0F and \x12 so
                         // that only that block prints in a different mode.
                         textodocomprovante = textodocomprovante + " " + Environment.NewLine + " " + Environment.NewLine + "Ass.:____________________________" + Environment.NewLine + " " + Environment.NewLine +
-                            "\x0Fbackup pedido impresso:" + Environment.NewLine + textdocomprovantebkp + "\x12 " + Environment.NewLine +
+                            "\u000Fbackup pedido impresso:" + Environment.NewLine + textdocomprovantebkp + "\x12 " + Environment.NewLine +
                             "Obs. Vendedor.:" + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine;
 
                     }
@@ -395,7 +395,7 @@ namespace SysaVan
                             "Dados Do Pedido :" + codigopedido + Environment.NewLine +
                             idClienteNoPedido + nomeclientenopedido + Environment.NewLine +
                             cliente1.Telefone + " / " + cliente1.celular + Environment.NewLine +
-                            "CPF : " + cliente1.cpf + cliente1.numero + Environment.NewLine +
+                            "CPF : " + cliente1.cpf + Environment.NewLine +
                             "Endereco : " + Environment.NewLine +
                             cliente1.endereco + " - " + cliente1.numero + Environment.NewLine +
                             cliente1.bairro + "/" + cliente1.cidade + Environment.NewLine +
@@ -407,7 +407,7 @@ namespace SysaVan
                         textodocomprovante = textodocomprovante + Environment.NewLine + "Hist.:" + Environment.NewLine + LabelHistUltPed01.Text + Environment.NewLine + LabelHistUltPed02.Text + Environment.NewLine;
 
                         textodocomprovante = textodocomprovante + " " + Environment.NewLine + " " + Environment.NewLine + "Ass.:____________________________" + Environment.NewLine + " " + Environment.NewLine +
-                            "\x0Fbackup pedido impresso:" + Environment.NewLine + textdocomprovantebkp + "\x12 " + Environment.NewLine +
+                            "\u000Fbackup pedido impresso:" + Environment.NewLine + textdocomprovantebkp + "\x12 " + Environment.NewLine +
                             "Obs. Vendedor.:" + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine + " " + Environment.NewLine;
 
                     }

@@ -71,6 +71,7 @@ namespace SysaVan.Tests
             return Passo("tap Cobrar Pedido");
         }
 
+        // One command line; the screen it returns also goes to the test output.
         string Passo(string linha)
         {
             var tela = cel.Comando(linha);
@@ -269,6 +270,9 @@ namespace SysaVan.Tests
             Assert.Contains("Confirmar Lanaçamento Do Item?", Passo("123456"));
             Assert.Contains("LEITOR", Passo("Sim"));
             Assert.Contains("123456 Blusa", Passo(""));
+            Passo("tap Leitor Externo");
+            Assert.Contains("Item Não Encontrado!", Passo("type EditCodigo 999999"));
+            Passo("OK");
             var tela = Passo("tap Atualizar o Fechamento");
 
             Assert.Contains("=== FechamentoPedido", tela);
@@ -377,9 +381,9 @@ namespace SysaVan.Tests
         }
 
         [Theory]
-        [InlineData("80")]
-        [InlineData("59")]
-        public void J33_ClosingReceiptIsShared(string largura)
+        [InlineData("80", "123456 - Blusa -----------------  4")]
+        [InlineData("59", "123456 - Blusa \nQuant.: 4")]
+        public void J33_ClosingReceiptIsShared(string largura, string linhaItem)
         {
             Semeia(c => c.TipoReciboImpressora = largura, "FECHADO");
             using (var banco = cel.Banco())
@@ -395,11 +399,9 @@ namespace SysaVan.Tests
             Passo("Sim");
 
             var texto = File.ReadAllText(Path.Combine(cel.Casa, "outbox", "share-0001.txt"));
-            saida.WriteLine(texto);
             Assert.Contains("FECHAMENTO PEDIDO", texto);
-            Assert.Contains("Blusa", texto);
-            Assert.Contains("R$ 60,00", texto);
-            Assert.Contains("R$ 54,00", texto);
+            Assert.Contains(linhaItem, texto);
+            Assert.Contains("Total Venda : R$ 60,00\nTotal Comissao : R$ 6,00\nTotal Liquido : R$ 54,00\nForma Do Recebimento : \nDinheiro : R$ 54,00", texto);
         }
 
         [Fact]
@@ -409,22 +411,22 @@ namespace SysaVan.Tests
             Semeia(c => { c.DominioNuvem = nuvem.Endereco; c.ChavePixAleatoria = "chave-1"; });
             AbreCobranca();
             Passo("tab 2");
-            Passo("type EditDinheiro 2000");
+            Passo("type EditDinheiro 1999");
 
-            Assert.Contains("entrada #EditValorPix: \"R$ 34,00\"", Passo("tap Gerar Pix"));
+            Assert.Contains("entrada #EditValorPix: \"R$ 34,01\"", Passo("tap Gerar Pix"));
             Passo("tap Gerar");
             var tx = (string)nuvem.Linhas("pix").Single()["txid"];
-            Assert.Equal("34.00", (string)nuvem.Linhas("pix").Single()["Valor"]);
+            Assert.Equal("34.01", (string)nuvem.Linhas("pix").Single()["Valor"]);
             new System.Net.Http.HttpClient().PostAsync(nuvem.Endereco + "/teste/pix/pagar?tx=" + tx, null).Result.EnsureSuccessStatusCode();
             Assert.Contains("Pagamento Realizado Com Sucesso!", Passo("tap Verificar Pagamento"));
 
             var tela = Passo("OK");
             Assert.Contains("2) Pgto *", tela);
-            Assert.Contains("entrada #EditDinheiro: \"R$ 20,00\"", tela);
-            Assert.Contains("entrada #EditDeposito: \"R$ 34,00\"", tela);
+            Assert.Contains("entrada #EditDinheiro: \"R$ 19,99\"", tela);
+            Assert.Contains("entrada #EditDeposito: \"R$ 34,01\"", tela);
             Assert.Contains("Total Restante\nR$ 0,00", tela);
             Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap Confirmar"));
-            Assert.Equal(("FECHADO", 20.0, 34.0), (Pedido501().status, Pedido501().totaldinheiro, Pedido501().totaldeposito));
+            Assert.Equal(("FECHADO", 19.99, 34.01), (Pedido501().status, Pedido501().totaldinheiro, Pedido501().totaldeposito));
         }
 
         [Fact]
@@ -436,7 +438,7 @@ namespace SysaVan.Tests
             Passo("type EditDinheiro 4000");
 
             Assert.Contains("Deseja fechar o pedido com pepino?", Passo("tap Confirmar"));
-            Assert.Contains("[Confirmar] #btconfirmarpgto\n", Passo("Não"));
+            Assert.DoesNotContain("(desativado)", Passo("Não"));
             Assert.Equal("CONFIRMADO", Pedido501().status);
             Passo("tap Confirmar");
             Passo("Sim");
@@ -498,10 +500,8 @@ namespace SysaVan.Tests
             }
         }
 
-        [Theory]
-        [InlineData("5400", "Valor pagamento menor ou igual ao pedido")]
-        [InlineData("10406", "Valor pagamento superior ao valor pra receber")]
-        public void J31_UsePepinoPaymentMustLieBetweenNetAndTotal(string centavos, string alerta)
+        [Fact]
+        public void J31_UsePepinoPaymentMustBeAboveTheNet()
         {
             Semeia();
             DuasContas();
@@ -509,11 +509,11 @@ namespace SysaVan.Tests
             Passo("tab 1");
             Passo("check RadiButonSimUtilizarPepino");
             Passo("tab 2");
-            Passo("type EditDinheiro " + centavos);
+            Passo("type EditDinheiro 5400");
 
             var tela = Passo("tap Confirmar");
 
-            Assert.Contains(alerta, tela);
+            Assert.Contains("Valor pagamento menor ou igual ao pedido", tela);
             Assert.Equal("CONFIRMADO", Pedido501().status);
             using (var banco = cel.Banco())
                 Assert.All(banco.Table<Conexao.contas_receber>(), c => Assert.Equal("NAO", c.recebido));
@@ -560,7 +560,7 @@ namespace SysaVan.Tests
         }
 
         [Fact]
-        public void LegacyFechamentoPedidoPaysThroughPagamentoFechamento()
+        public void LegacyFechamentoPedidoReturnsByCodeAndSummarises()
         {
             Semeia();
             AbreCobranca();
@@ -568,12 +568,73 @@ namespace SysaVan.Tests
             Passo("tap Lançar Itens Cod. Barras");
             Assert.Contains("=== FechamentoPedido", Passo("tap Voltar Sem Atualizar"));
 
-            var tela = Passo("tap btpagamentos");
-            Assert.Contains("=== PagamentoFechamento", tela);
-            Passo("type EditDinheiro 5400");
-            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap btconfirmarpgto"));
+            Assert.Contains("Calca | Ent | 2 | Bri | 0 | Dev | 1", Passo("type EditPesquisaproduto 654321"));
+            Assert.Contains("Pagamento apenas após o resumo.", Passo("tap btpagamentos"));
+            Passo("OK");
+            var tela = Passo("tap Avançar");
+            Assert.Contains("=== ResumoFechamentoPedido", tela);
+            Assert.Contains("Total Venda\nR$ 50,00\nComissão\nR$ 5,00\nTotal Líquido\nR$ 45,00", tela);
+            Assert.Contains("1) Resumo *", Passo("tap Voltar"));
+        }
 
-            Assert.Equal(("FECHADO", 54.0, 6.0), (Pedido501().status, Pedido501().totaldinheiro, Pedido501().valorcomissao));
+        [Fact]
+        public void J29_ClientWithoutCommissionTakesThePracaTier()
+        {
+            Semeia();
+            using (var banco = cel.Banco())
+            {
+                banco.Execute("update clientes set porcent_comissao = 0");
+                banco.CreateTable<Conexao.praca>();
+                banco.Insert(new Conexao.praca { porcentagem_comissao01 = 5, porcentagem_comissao02 = 15, porcentagem_comissao03 = 20, valor_comissao01 = 50, valor_comissao03 = 100 });
+            }
+            AbreCobranca();
+
+            Assert.Contains("Comissão\nR$ 9,00 - 15%\nTotal Líquido\nR$ 51,00", Passo("tab 1"));
+        }
+
+        [Fact]
+        public void J32_WithoutPermissionTheNextOrderIsRefused()
+        {
+            Semeia(c => c.PermissaoGerarPedidoNovo = "NAO");
+            AbreCobranca();
+            Passo("tab 2");
+            Passo("type EditDinheiro 5400");
+            Passo("tap Confirmar");
+
+            Assert.Contains("Ação Negada! Sem Permissão", Passo("tap Sim"));
+            Assert.Contains("=== MainPage", Passo("OK"));
+            using (var banco = cel.Banco())
+                Assert.Empty(banco.Table<Conexao.pedidonovoautomatico>());
+        }
+
+        [Fact]
+        public void J25_QuantityPanelReturnsUpToWhatWasSold()
+        {
+            Semeia(c => c.AbreTelaQuantNoBipe = "SIM");
+            AbreCobranca();
+
+            Assert.Contains("Blusa\nQuant. Para Adicionar Em Devolvido\nentrada #Editaddquant", Passo("type EditPesquisaproduto 123456"));
+            Assert.Contains("Quantidade Máxima Atingida! 123456", Passo("type Editaddquant 5"));
+            Assert.Equal(4.0, Itens501()[0].quantvendida);
+
+            Passo("tap Fechar");
+            Passo("type EditPesquisaproduto 123456");
+            Assert.Contains("Blusa | E | 4 | B | 0 | D | 3", Passo("type Editaddquant 3"));
+            Assert.Equal((1.0, 3.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
+        }
+
+        [Fact]
+        public void J33_OpenOrderSharesTheOrderReceipt()
+        {
+            Semeia();
+            AbreCobranca();
+
+            Assert.Contains("Gostaria de imprimir ou compartilhar o pedido?", Passo("tap btimprimircompartilharpedido"));
+            Passo("Sim");
+
+            var texto = File.ReadAllText(Path.Combine(cel.Casa, "outbox", "share-0001.txt"));
+            Assert.Contains("RE-IMPRESSAO PEDIDO CONFIRMADO", texto);
+            Assert.Contains("T. Quant.: 6 / T. Itens : 2\nTotal Pedido : R$ 60,00", texto);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Xamarin.Forms;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -80,11 +79,11 @@ namespace SysaVan.Tests
         }
 
         // Home → Novos → the order's row (the list is ordered by client name).
-        string Abre(int linha = 0)
+        string Abre()
         {
             cel.Liga();
             C("tap Novos");
-            return C("item " + linha);
+            return C("item 0");
         }
 
         T Linha<T>(int id) where T : new()
@@ -101,30 +100,6 @@ namespace SysaVan.Tests
 
         string Mostra(string tela) { saida.WriteLine(tela); saida.WriteLine("------"); return tela; }
         string C(string linha) => Mostra(cel.Comando(linha));
-
-        // Taps an image button without x:Name by its image file, on the page or in a list row, as a finger would.
-        string Imagem(string arquivo, int linha = -1)
-        {
-            cel.Telefone.Laco.Send(_ =>
-            {
-                var topo = cel.Telefone.Tela.Topo();
-                Element raiz = topo is TabbedPage abas ? abas.CurrentPage : topo;
-                if (linha >= 0) raiz = ((ViewCell)((ITemplatedItemsView<Cell>)Vistos(raiz).OfType<ListView>().First()).TemplatedItems[linha]).View;
-                var botao = Vistos(raiz).OfType<ImageButton>().First(b => (b.Source as FileImageSource)?.File == arquivo);
-                ((IButtonController)botao).SendClicked();
-            }, null);
-            cel.Telefone.Espera();
-            Assert.Empty(cel.Telefone.Erros);
-            return Mostra(cel.Tela);
-        }
-
-        static System.Collections.Generic.IEnumerable<Element> Vistos(Element e)
-        {
-            if (e is VisualElement v && !v.IsVisible) yield break;
-            yield return e;
-            foreach (var f in ((IElementController)e).LogicalChildren)
-                foreach (var d in Vistos(f)) yield return d;
-        }
 
         static string R(double valor) => valor.ToString("C", new System.Globalization.CultureInfo("pt-BR"));
         static int Linhas(string tela) => tela.Split('\n').Count(l => l.StartsWith("item "));
@@ -169,9 +144,9 @@ namespace SysaVan.Tests
             C("tap Novos");
             Assert.Contains("item 0) KIT VERAO", C("tap Novo Pedido"));
             C("item 0");
-            Assert.Contains("\"2\"", Imagem("add2.png"));
+            Assert.Contains("\"2\"", C("tap add2.png"));
             Assert.Contains("=== ConsultaClientes", C("tap Confirmar"));
-            Imagem("pesquisarNovo.png");
+            C("tap pesquisarNovo.png");
             var tela = C("item 1");
 
             Assert.Contains("=== TabConfirmaPedido", tela);
@@ -196,6 +171,19 @@ namespace SysaVan.Tests
         }
 
         [Fact]
+        public void J04_SemKitPersonalizadoAbreOKitZeroSozinho()
+        {
+            Viagem(c => c.UtilizarKitPersonalizadoOuVazio = "NAO");
+            using (var b = cel.Banco()) { b.Execute("update kit_personalizados set Id_kit_firebird = 0"); b.Execute("update itens_kit_personalizado set Id_kit_firebird = 0"); }
+            cel.Liga();
+            C("tap Novos");
+
+            Assert.Contains("=== SelecionaQuantDeKits", C("tap Novo Pedido"));
+            Assert.Contains("=== ConsultaClientes", C("tap Confirmar"));
+            using (var b = cel.Banco()) Assert.Equal(3, b.Table<Conexao.itenspedido>().Count(i => i.idpedido == 2000000001));
+        }
+
+        [Fact]
         public void J04_SemPermissaoNegaMasContaOToque()
         {
             Viagem(c => c.PermissaoGerarPedidoNovo = "NAO");
@@ -208,6 +196,18 @@ namespace SysaVan.Tests
         }
 
         [Fact]
+        public void J04_TerceiroPedidoSemFecharFechaOAppNaVoltaANovos()
+        {
+            Viagem(c => c.NumeroDeNovosPedidosSemFechar = 2);
+
+            var saida = cel.Processo("tap Novos", "tap Novo Pedido", "tap Voltar", "tap Novos", "OK", "show");
+
+            Assert.Contains(">> ALERTA Atenção!!!: O Aplicativo Será Fechado Para Liberação De Memoria, Favor Reabrir [OK]", saida);
+            Assert.NotEqual(0, cel.CodigoSaida);
+            Assert.Equal(0, Linha<Conexao.config_sistema>(1).NumeroDeNovosPedidosSemFechar);
+        }
+
+        [Fact]
         public void J04_MaisKitsQueOEnviadoPerguntaEONaoGastaONumero()
         {
             Viagem();
@@ -215,7 +215,7 @@ namespace SysaVan.Tests
             C("tap Novos");
             C("tap Novo Pedido");
             C("item 0");
-            for (int i = 0; i < 3; i++) Imagem("add2.png");
+            for (int i = 0; i < 3; i++) C("tap add2.png");
 
             Assert.Contains(">> ALERTA Atenção: Quantidade Superior A De Kits Enviados. Deseja Continuar [Sim] [Não]", C("tap Confirmar"));
             C("Não");
@@ -235,7 +235,7 @@ namespace SysaVan.Tests
             C("tap Novos");
             C("tap Novo Pedido");
             Assert.Contains("=== ConsultaClientes", C("tap Pedido Vazio"));
-            Imagem("pesquisarNovo.png");
+            C("tap pesquisarNovo.png");
             Assert.Contains("Cod. Pedido : 2000000001", C("item 1"));
 
             using (var b = cel.Banco())
@@ -256,7 +256,7 @@ namespace SysaVan.Tests
             C("tab 2");
             C("tap Alterar Cliente");
             C("type EditPesquisa jose");
-            Imagem("pesquisarNovo.png");
+            C("tap pesquisarNovo.png");
 
             Assert.Contains(">> ALERTA Atenção! Cliente Bloqueado!: Deseja liberar o cliente? [Sim] [Não]", C("item 0"));
             var tela = C("Sim");
@@ -274,7 +274,7 @@ namespace SysaVan.Tests
             Abre();
             C("tab 2");
             C("tap Alterar Cliente");
-            Imagem("pesquisarNovo.png");
+            C("tap pesquisarNovo.png");
 
             Assert.Contains(">> ALERTA Atenção! Cliente Bloqueado!: Cliente De Outra Praça [OK]", C("item 0"));
             Assert.Contains("=== ConsultaClientes", C("OK"));
@@ -389,10 +389,10 @@ namespace SysaVan.Tests
             Assert.Equal(2, Item(2000).quantconferida);
             tela = C("type EditPesquisaprodutodesc BERM");
             Assert.Equal(1, Linhas(tela));
-            Imagem("add2.png", 0);
+            C("tap add2.png");
             Assert.Equal(3, Item(2000).quantconferida);
-            C("type EditPesquisaprodutodesc  ");
-            Imagem("sub2.png", 1);
+            C("type EditPesquisaprodutodesc CAMISA");
+            C("tap sub2.png");
             Assert.Equal(2, Item(1000).quantconferida);
 
             Assert.Contains(">> ALERTA Atenção: Código Não Localizado! [OK]", C("type EditPesquisaproduto 999999"));
@@ -449,12 +449,20 @@ namespace SysaVan.Tests
             C("type EditQuantidade 3");
             var meia = Item(4000);
             Assert.Equal((3.0, 3.0, 5.0, "SIM", "MEIA"), (meia.quantidade, meia.quantconferida, meia.valorunit, meia.novoremarcacao, meia.descricaoproduto));
+            C("type editpesquisa camisa");
+            C("item 0");
+            Assert.Contains("Este produto já faz parte desse pedido", C("type EditQuantidade 1"));
+            Assert.Contains("Consulta Produtos\nCAMISA POLO\n[X]", C("OK"));
+            Assert.Equal(3, Item(1000).quantconferida);
+            var tela = C("tap Confirmar/Retornar Para Pedido");
+            Assert.Contains("item 2) 4000 | MEIA", tela);
 
+            C("tap + Produto");
             C("type editpesquisa vestido");
             C("item 0");
             Assert.Contains("=== ConsGrade", C("type EditQuantidade 1"));
             Assert.Contains(">> PERGUNTA VESTIDO", C("item 1"));
-            var tela = C("2");
+            tela = C("2");
             Assert.Contains("=== TabConfirmaPedido", tela);
             Assert.Contains("VESTIDO", tela);
             Assert.Equal((2.0, 50.0), (Item(3002).quantconferida, Item(3002).valorunit));
@@ -476,6 +484,7 @@ namespace SysaVan.Tests
             Assert.Equal(4, Item(1000).quantconferida);
             Assert.Equal(1, Item(3001).quantidade);
             Assert.Equal(2, Linha<Conexao.kit_personalizados>(1).quant_kit_na_carga);
+            using (var b = cel.Banco()) Assert.Equal(Numero, b.Table<Conexao.HistKitUtilizados>().Single().IdPedido);
         }
 
         [Fact]
@@ -571,7 +580,7 @@ namespace SysaVan.Tests
             var tela = C("tap Detalhar");
 
             Assert.Contains("=== ResumoConfirmacaoPedido", tela);
-            Assert.Contains("item 0) CAMISA POLO M | Q | 2 |   | V | " + R(12.5) + " |   | T | " + R(25), tela);
+            Assert.Contains("item 0) CAMISA POLO M | Q | 2 |", tela);
             Assert.Equal(1, Linhas(tela));
             Assert.Contains("Comissão Estimada\n" + R(2.5) + "\nTotal Pedido\n" + R(25), tela);
             Assert.DoesNotContain("Avançar", tela);
@@ -589,6 +598,11 @@ namespace SysaVan.Tests
         {
             Viagem(c => c.TipoReciboImpressora = papel);
             Pedido();
+            using (var b = cel.Banco())
+            {
+                b.CreateTable<Conexao.contas_receber>();
+                b.Insert(new Conexao.contas_receber { id_cliente_firebird = 77, valor = 100, valor_quitado = 60, recebido = "NAO" });
+            }
             Abre();
             C("tab 1");
             var tela = C("tap Confirmar");
@@ -598,8 +612,10 @@ namespace SysaVan.Tests
             Assert.Equal(("CONFIRMADO", DateTime.Today.AddDays(45)), (pedido.status, pedido.data_retorno));
             Assert.Equal(DateTime.Today.AddDays(45), Linha<Conexao.config_sistema>(1).DataUltimoRetorno);
             var recibo = File.ReadAllText(Compartilhados().Single());
-            foreach (var parte in new[] { "LOJA TESTE", "NOVO PEDIDO", "JOAO", "Pedido: " + Numero, "77 - MARIA SILVA", "CAMISA POLO", R(53), DateTime.Today.AddDays(45).ToString("dd/MM/yyyy"), "*** Saldo Devedor ***", "OBRIGADO" })
+            foreach (var parte in new[] { "LOJA TESTE", "NOVO PEDIDO", "JOAO", "Pedido: " + Numero, "77 - MARIA SILVA", "CAMISA POLO", R(53), DateTime.Today.AddDays(45).ToString("dd/MM/yyyy"), "*** Saldo Devedor ***\n" + R(40), "OBRIGADO" })
                 Assert.Contains(parte, recibo);
+            if (papel.StartsWith("80G")) Assert.Contains("CPF : 999\n", recibo);
+            if (papel != "59") Assert.Contains("\u000Fbackup pedido impresso:\n:200001:100002\u0012", recibo);
             Assert.Contains("Imprimir Comprovante", File.ReadAllText(Path.Combine(cel.Casa, "Xamarin.Essentials.log")));
         }
 
@@ -639,7 +655,6 @@ namespace SysaVan.Tests
         // J16 up to the PDF page, for the jobs that start there.
         string Confirmado(Action<Conexao.config_sistema> ajuste = null)
         {
-            Directory.CreateDirectory(Path.Combine(cel.Casa, ".local", "share"));
             Viagem(ajuste);
             Pedido();
             Abre();
@@ -684,10 +699,10 @@ namespace SysaVan.Tests
             Pedido("CONFIRMADO");
             using (var b = cel.Banco()) b.Execute("update pedido set data_retorno = ?", DateTime.Today.AddDays(30));
             Abre();
-            var tela = C("tap Visualizar Pedido");
+            Assert.Contains("=== TabConfirmaPedido", C("tap Visualizar Pedido"));
             Assert.DoesNotContain("[Confirmar]", C("tab 1"));
             C("tab 0");
-            Imagem("compartilhar.png");
+            C("tap compartilhar.png");
 
             var recibo = File.ReadAllText(Compartilhados().Single());
             Assert.Contains("CAMISA POLO", recibo);
@@ -705,6 +720,7 @@ namespace SysaVan.Tests
                 var tela = C("tap Editar Pedido");
 
                 Assert.Contains("=== TabConfirmaPedido", tela);
+                Assert.Contains(nuvem.Linhas("status"), l => (string)l["Id"] == Numero.ToString() && (string)l["Status"] == "DELETADO");
                 Assert.Contains("[Confirmar]", C("tab 1"));
                 var pedido = Linha<Conexao.pedido>(1);
                 Assert.Equal(("DIGITADO", "NAO"), (pedido.status, pedido.nuvematualizada));

@@ -257,16 +257,53 @@ namespace SysaVan.Tests
 
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(cel.Casa, "outbox", "pedido.pdf"));
             var texto = string.Concat(pdf.GetPages().Select(p => p.Text));
-            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "7890000000011 - CAMISETA BASICA M", "89,90", "Retorno", "2024-12-01" })
+            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "7890000000011 - CAMISETA BASICA  03", "CALCA JEANS 42-- 01", "89,90", "RETORNO2024-12-01", "Retorno2024-12-01" })
                 Assert.Contains(parte, texto);
         }
 
         [Fact]
-        public void StartupRegistersTheSellerInTheCloud()
+        public void J41_SemNuvemOPedidoFicaNaFila()
+        {
+            nuvem.Dispose();
+            cel.Config(c => { c.id_vendedor = 7; c.DominioNuvem = nuvem.Endereco; });
+            using (var banco = cel.Banco())
+            {
+                banco.CreateTable<Conexao.pedido>();
+                banco.Insert(new Conexao.pedido { idpedidofirebird = 802, status = "TRANSFERIDO", origem_ao_importar = "CONFIRMADO", nuvematualizada = "NAO" });
+            }
+            cel.Liga();
+            cel.Comando("tap Menu");
+            cel.Comando("type editpedido 802");
+            cel.Comando("type edittipo T");
+
+            Assert.Contains("=== MainPage", cel.Comando("tap Teste Envio Nuvem"));
+
+            using (var banco = cel.Banco())
+            {
+                Assert.Equal("NAO", banco.Table<Conexao.pedido>().Single().nuvematualizada);
+                Assert.Equal("802 T", banco.Table<Conexao.pedidosnaoatualizadosnuvem>().ToList().Select(f => f.idpedido + " " + f.tipo).Single());
+            }
+        }
+
+        [Fact]
+        public void J43_ViagemFinalizadaNoServidorNegaAImportacao()
+        {
+            using var outra = new Nuvem(d => d["vendedores"][0]["ViagemFinalizada"] = "SIM");
+            cel.Config(c => { c.id_vendedor = 7; c.DominioNuvem = outra.Endereco; c.ViagemFinalizada = "SIM"; });
+            cel.Liga();
+            cel.Comando("tap Menu");
+            cel.Comando("tap Importar Carga Nuvem");
+
+            Assert.Contains(">> ALERTA Ação Negada!: Carga Atual No Servidor Finalizada", cel.Comando("tap Confirmar"));
+            using (var banco = cel.Banco())
+                Assert.Equal("SIM", banco.Table<Conexao.config_sistema>().Single().ViagemFinalizada);
+        }
+
+        [Fact]
+        public void InicioRegistraOVendedorNaNuvem()
         {
             cel.Config(c => { c.VendedorAtualizado = "NAO"; c.id_vendedor = 7; c.DominioNuvem = nuvem.Endereco; });
             cel.Liga();
-            for (int i = 0; i < 50 && nuvem.Linhas("vendedoratualizado").Length == 0; i++) System.Threading.Thread.Sleep(100);
 
             Assert.Equal("7", (string)nuvem.Linhas("vendedoratualizado").Single()["IdVendedor"]);
             using (var banco = cel.Banco())
