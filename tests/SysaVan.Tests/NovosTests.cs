@@ -350,7 +350,7 @@ namespace SysaVan.Tests
                 Assert.Contains("PED 1990 R$ 80,00", tela);
                 C("type EditTelefone 11 5555-0000");
                 C("check RadiButonBlockSim");
-                C("tap Salvar");
+                Assert.Contains("=== TabConfirmaPedido", C("tap Salvar"));
 
                 var cliente = Linha<Conexao.clientes>(1);
                 Assert.Equal(("11 5555-0000", "SIM"), (cliente.Telefone, cliente.bloqueadovenda));
