@@ -218,6 +218,8 @@ namespace SysaVan.Host
 
         public void Dispose()
         {
+            // The phone's process ends with the app: its background task goes with it.
+            Matcha.BackgroundService.BackgroundAggregatorService.StopBackgroundService();
             Laco.Para();
             if (atual == this) Perguntas.Clear();
         }

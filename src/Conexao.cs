@@ -17,9 +17,8 @@ namespace SysaVan
         public string caminhobancofb;
 
         // Idle timing is app-wide: Ativa and Desativa are called on different instances.
-        // BackgroundService reads these two.
+        // BackgroundService reads it.
         public static bool TempoOciosoAtivo { get; private set; } = true;
-        public static DateTime TempoOciosoAtivadoEm { get; private set; } = DateTime.Now;
 
         static readonly object travahistorico = new object();
 
@@ -76,7 +75,6 @@ namespace SysaVan
 
         public void AtivaTempoOcioso()
         {
-            TempoOciosoAtivadoEm = DateTime.Now;
             TempoOciosoAtivo = true;
         }
 

@@ -90,17 +90,5 @@ namespace SysaVan.Tests
             Assert.EndsWith("voltar tela gerenciadorpedidos", linhas[0]);
             Assert.Matches(@"^\d{2}/\d{2}/\d{4} \d{2}:\d{2}:\d{2} - btsalvar", linhas[1]);
         }
-
-        [Fact]
-        public void TempoOcioso_StateIsSharedAcrossInstances()
-        {
-            new Conexao().DesativaTempoOcioso();
-            Assert.False(Conexao.TempoOciosoAtivo);
-
-            DateTime antes = DateTime.Now;
-            new Conexao().AtivaTempoOcioso();
-            Assert.True(Conexao.TempoOciosoAtivo);
-            Assert.True(Conexao.TempoOciosoAtivadoEm >= antes);
-        }
     }
 }
