@@ -463,6 +463,7 @@ namespace SysaVan
             // The pepino amount is reset on every save and is kept only when the order closes with
             // an unpaid remainder.
             p.totalpepino = 0;
+            p.datafechamento = DateTime.Today;
             if (StatusParaGravar == "PEPINO")
             {
                 p.totalpepino = valordiferenca;

@@ -578,6 +578,38 @@ namespace SysaVan.Tests
         }
 
         [Fact]
+        public void LegacyPagamentoFechamentoClosesTheOrder()
+        {
+            Semeia();
+            AbreCobranca();
+            Passo("tab 3");
+            Passo("tap Lançar Itens Cod. Barras");
+            Passo("tap Voltar Sem Atualizar");
+            Passo("type EditPesquisaproduto 654321");
+            Passo("tap Avançar");
+            // ResumoFechamentoPedido.3 builds the "Avançar" frame hidden: it is shown as the layout would.
+            cel.Telefone.Laco.Send(_ =>
+            {
+                var topo = cel.Telefone.Tela.Topo();
+                var bt = (Xamarin.Forms.Button)topo.GetType().GetField("btresumo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
+                ((Xamarin.Forms.VisualElement)bt.Parent.Parent).IsVisible = true;
+            }, null);
+            var tela = Passo("tap Avançar");
+            Assert.Contains("=== PagamentoFechamento", tela);
+            Assert.Contains("Total Restante\nR$ 5,00", Passo("type EditDinheiro 4000"));
+            Passo("type EditCheque 500");
+
+            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap Confirmar"));
+            var pedido = Pedido501();
+            Assert.Equal(("FECHADO", 40.0, 5.0, 5.0, 45.0, "NAO", DateTime.Today), (pedido.status, pedido.totaldinheiro, pedido.totalcheque, pedido.valorcomissao, pedido.totalvenda, pedido.nuvematualizada, pedido.datafechamento));
+            using (var banco = cel.Banco())
+            {
+                Assert.Equal(40, banco.Table<Conexao.dinheiro>().Single(d => d.origem == "PEDIDO" && d.numeroorigem == 501).valor);
+                Assert.Equal(5, banco.Table<Conexao.cheque>().Single(d => d.origem == "PEDIDO" && d.numeroorigem == 501).valor);
+            }
+        }
+
+        [Fact]
         public void J29_ClientWithoutCommissionTakesThePracaTier()
         {
             Semeia();

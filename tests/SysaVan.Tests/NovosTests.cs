@@ -589,6 +589,49 @@ namespace SysaVan.Tests
             Assert.Contains("1) Resumo *", tela);
         }
 
+        // Behind that gate: "Avançar" and the date are shown as the layout would, then the confirm runs.
+        [Fact]
+        public void J15_AvancarConfirmaEEnviaOPedido()
+        {
+            using (var nuvem = new Nuvem())
+            {
+                Viagem(c => c.DominioNuvem = nuvem.Endereco);
+                Pedido();
+                Abre();
+                C("tab 1");
+                C("tap Detalhar");
+                cel.Telefone.Laco.Send(_ =>
+                {
+                    var topo = cel.Telefone.Tela.Topo();
+                    Xamarin.Forms.View Campo(string nome) => (Xamarin.Forms.View)topo.GetType().GetField(nome, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
+                    ((Xamarin.Forms.View)Campo("brconfirmar").Parent.Parent).IsVisible = true;
+                    ((Xamarin.Forms.View)Campo("startDatePicker").Parent).IsVisible = true;
+                }, null);
+                var retorno = DateTime.Today.AddDays(20);
+                C("date startDatePicker " + DateTime.Today.ToString("dd/MM/yyyy"));
+                Assert.Contains(">> ALERTA Confirmação: Deseja confirmar o pedido? [Sim] [Não]", C("tap Avançar"));
+                Assert.Contains("Favor Verificar Data Retorno", C("Sim"));
+                C("OK");
+                C("date startDatePicker " + retorno.ToString("dd/MM/yyyy"));
+                using (var b = cel.Banco()) b.Execute("update pedido set idcliente = 0");
+                C("tap Avançar");
+                Assert.Contains("Favor Selecionar Um Cliente", C("Sim"));
+                C("OK");
+                using (var b = cel.Banco()) b.Execute("update pedido set idcliente = 1");
+                C("tap Avançar");
+                C("Sim");
+
+                var pedido = Linha<Conexao.pedido>(1);
+                Assert.Equal(("CONFIRMADO", retorno), (pedido.status, pedido.data_retorno));
+                Assert.Equal(retorno, Linha<Conexao.config_sistema>(1).DataUltimoRetorno);
+                var recibo = File.ReadAllText(Compartilhados().Single());
+                foreach (var parte in new[] { "LOJA TESTE", "NOVO PEDIDO", "Pedido: " + Numero, "CAMISA POLO", R(53), retorno.ToString("dd/MM/yyyy"), "OBRIGADO" })
+                    Assert.Contains(parte, recibo);
+                Assert.Contains(nuvem.Linhas("pedidonovosac"), l => l.ToJsonString().Contains(Numero.ToString()));
+                Assert.Equal("SIM", Linha<Conexao.pedido>(1).nuvematualizada);
+            }
+        }
+
         [Theory]
         [InlineData("59")]
         [InlineData("80")]
