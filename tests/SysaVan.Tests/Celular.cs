@@ -57,6 +57,29 @@ namespace SysaVan.Tests
 
         public string Tela => Telefone.Mostra();
 
+        /// <summary>A control of the page on top, by its x:Name, read on the phone's main thread.</summary>
+        public T Controle<T>(string nome) where T : Xamarin.Forms.Element
+        {
+            T controle = null;
+            Telefone.Laco.Send(_ =>
+            {
+                var topo = Telefone.Tela.Topo();
+                controle = (T)topo.GetType().GetField(nome, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
+            }, null);
+            return controle;
+        }
+
+        /// <summary>
+        /// Tests start behind a gate: shows the control (or its parent so many levels up) that the restricted
+        /// password or the page's own layout keeps hidden.
+        /// </summary>
+        public void Revela(string nome, int acima = 0)
+        {
+            Xamarin.Forms.Element elemento = Controle<Xamarin.Forms.Element>(nome);
+            for (int i = 0; i < acima; i++) elemento = elemento.Parent;
+            Telefone.Laco.Send(_ => ((Xamarin.Forms.VisualElement)elemento).IsVisible = true, null);
+        }
+
         /// <summary>Runs the host as a child process with these lines on standard input; returns what it printed.</summary>
         public string Processo(params string[] linhas)
         {

@@ -588,12 +588,7 @@ namespace SysaVan.Tests
             Passo("type EditPesquisaproduto 654321");
             Passo("tap Avançar");
             // ResumoFechamentoPedido.3 builds the "Avançar" frame hidden: it is shown as the layout would.
-            cel.Telefone.Laco.Send(_ =>
-            {
-                var topo = cel.Telefone.Tela.Topo();
-                var bt = (Xamarin.Forms.Button)topo.GetType().GetField("btresumo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
-                ((Xamarin.Forms.VisualElement)bt.Parent.Parent).IsVisible = true;
-            }, null);
+            cel.Revela("btresumo", 2);
             var tela = Passo("tap Avançar");
             Assert.Contains("=== PagamentoFechamento", tela);
             Assert.Contains("Total Restante\nR$ 5,00", Passo("type EditDinheiro 4000"));

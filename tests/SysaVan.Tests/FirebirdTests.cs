@@ -43,7 +43,7 @@ namespace SysaVan.Tests
         {
             cel.Liga();
             cel.Comando("tap Menu");
-            cel.Telefone.Laco.Send(_ => ((Menu)cel.Telefone.Tela.Topo()).FindByName<Button>("btimportarbanco").IsVisible = true, null);
+            cel.Revela("btimportarbanco");
             Assert.StartsWith("=== ConsPracas", cel.Comando("tap btimportarbanco"));
             cel.Comando("type EditPesquisa centro");
             Assert.Contains("item 0) PRAÇA CENTRO", cel.Comando("tap Pesquisar"));

@@ -28,9 +28,6 @@ namespace SysaVan.Tests
             Assert.Contains("=== Menu", cel.Comando("tap Menu"));
         }
 
-        // The restricted buttons start behind the password: the test opens what the password shows.
-        void Revela(string nome) => cel.Telefone.Laco.Send(_ => ((VisualElement)cel.Telefone.Tela.Topo().FindByName(nome)).IsVisible = true, null);
-
         // An FTP server of this machine (Debian's pyftpdlib) on its own loopback address, port 21 as the app uses.
         string Ftp()
         {
@@ -58,15 +55,6 @@ namespace SysaVan.Tests
         {
             using (var b = cel.Banco())
                 foreach (var l in linhas) { b.CreateTable(l.GetType()); b.Insert(l); }
-        }
-
-        // The search icons are ImageButtons with no x:Name: tapped by their image.
-        static IEnumerable<Element> Todos(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Todos));
-
-        string TocaImagem(string arquivo)
-        {
-            cel.Telefone.Laco.Send(_ => ((IButtonController)Todos(cel.Telefone.Tela.Topo()).OfType<ImageButton>().First(b => (b.Source as FileImageSource)?.File == arquivo)).SendClicked(), null);
-            return cel.Comando("show");
         }
 
         [Fact]
@@ -127,7 +115,7 @@ namespace SysaVan.Tests
         {
             var ip = Ftp();
             Menu(c => ComFtp(c, ip));
-            Revela("btbkpbanco");
+            cel.Revela("btbkpbanco");
 
             Assert.Contains("Bkp Realizado Com Sucesso!", cel.Comando("tap Bkp Banco De Dados"));
             Assert.Contains("=== MainPage", cel.Comando("OK"));
@@ -197,7 +185,7 @@ namespace SysaVan.Tests
             Menu(c => c.porcent_comissao_vendedor = 10);
             Assert.DoesNotContain("Valor Líquido Empresa", cel.Comando("tap Resumo Da Carga"));
             cel.Comando("tap Voltar");
-            Revela("bthabilitablocovaloresresumo");
+            cel.Revela("bthabilitablocovaloresresumo");
 
             Assert.Contains("Bloco Valores Resumo Ativado!", cel.Comando("tap Habilitar Bloco Valores Resumo"));
             cel.Comando("OK");
@@ -224,7 +212,7 @@ namespace SysaVan.Tests
         public void J52_SettingsAreSavedAndReadBack()
         {
             Menu();
-            Revela("btframeconfiguracao");
+            cel.Revela("btframeconfiguracao");
             Assert.Contains("=== CadConfig", cel.Comando("tap Configurações"));
             var campos = new[] { ("EditUsuario", "ana"), ("EditSenha", "s1"), ("EditCodVendedor", "7"), ("Editcaminhoconexao", "/fb/BANCO.FDB"), ("EditDominioNuvem", "http://127.0.0.1:9"),
                 ("EditCaminhoFTP", "127.0.0.1"), ("EditLoginFTP", "vend"), ("EditSenhaFTP", "s2"), ("EditViagemFinalizada", "NAO"), ("EditTempoVerificarSincronizacao", "4"),
@@ -244,7 +232,7 @@ namespace SysaVan.Tests
             Assert.Equal(("DATA", "80GVDT", "DIRETO", "NAO", "tablet", "SIM", "SIM"), (c.OrdemListaPedidosCobranca, c.TipoReciboImpressora, c.TipoImprimir, c.UtilizarKitPersonalizadoOuVazio, c.TamanhoLayout, c.DescontarDespesaTotalResumo, c.SincronizaAutomatico));
 
             cel.Comando("tap Menu");
-            Revela("btframeconfiguracao");
+            cel.Revela("btframeconfiguracao");
             var tela = cel.Comando("tap Configurações");
             foreach (var (nome, valor) in campos) Assert.Contains("#" + nome + ": \"" + valor + "\"", tela);
             foreach (var r in new[] { "Data Retorno #RadiButonOrdemData", "80G_VDTmm #RadiButon80GVDTmm", "Direto #RadiButonDireto", "Não #RadiButonNaoUtilizarKitPersonal", "tablet #RadiButonTipoLayoutTablet", "Sim #RadiButonSimDescontarDespesa", "Sim #RadiButonSimSincronizar" })
@@ -255,7 +243,7 @@ namespace SysaVan.Tests
         public void J52_SettingsWithoutKitModeAreNotSaved()
         {
             Menu();
-            Revela("btframeconfiguracao");
+            cel.Revela("btframeconfiguracao");
             cel.Comando("tap Configurações");
             cel.Comando("type EditUsuario ana");
 
@@ -350,7 +338,7 @@ namespace SysaVan.Tests
             Assert.Contains("=== ConsultaClientes", cel.Comando("tap Clientes"));
             cel.Comando("type EditPesquisa maria");
 
-            Assert.Contains("MARIA SOUZA", TocaImagem("pesquisarNovo.png"));
+            Assert.Contains("MARIA SOUZA", cel.Comando("tap pesquisarNovo.png"));
             var tela = cel.Comando("item 0");
 
             Assert.Contains("=== CadCliente", tela);
@@ -372,7 +360,7 @@ namespace SysaVan.Tests
         {
             Produtos();
             Menu();
-            Revela("btAlteraprecoVenda");
+            cel.Revela("btAlteraprecoVenda");
             cel.Comando("tap Alterar Preço Venda");
             cel.Comando("type editpesquisa cami");
 
@@ -449,7 +437,7 @@ namespace SysaVan.Tests
                 new Conexao.itenspedido { idpedido = 11, idproduto = 202, idgrade = 303, valorunit = 1 },
                 new Conexao.itens_carga { Id_produto = 202, Id_grade = 303, id_carga_firebird = 102, valor_unit = 89.9 });
             Menu();
-            foreach (var b in new[] { "bterroduplicado", "bterropreco", "btdesabilitasinc" }) Revela(b);
+            foreach (var b in new[] { "bterroduplicado", "bterropreco", "btdesabilitasinc" }) cel.Revela(b);
 
             Assert.Contains("FIM MANUTENCAO", cel.Comando("tap Corrigir Duplicados"));
             cel.Comando("OK");

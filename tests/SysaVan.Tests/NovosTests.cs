@@ -600,13 +600,8 @@ namespace SysaVan.Tests
                 Abre();
                 C("tab 1");
                 C("tap Detalhar");
-                cel.Telefone.Laco.Send(_ =>
-                {
-                    var topo = cel.Telefone.Tela.Topo();
-                    Xamarin.Forms.View Campo(string nome) => (Xamarin.Forms.View)topo.GetType().GetField(nome, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
-                    ((Xamarin.Forms.View)Campo("brconfirmar").Parent.Parent).IsVisible = true;
-                    ((Xamarin.Forms.View)Campo("startDatePicker").Parent).IsVisible = true;
-                }, null);
+                cel.Revela("brconfirmar", 2);
+                cel.Revela("startDatePicker", 1);
                 var retorno = DateTime.Today.AddDays(20);
                 C("date startDatePicker " + DateTime.Today.ToString("dd/MM/yyyy"));
                 Assert.Contains(">> ALERTA Confirmação: Deseja confirmar o pedido? [Sim] [Não]", C("tap Avançar"));

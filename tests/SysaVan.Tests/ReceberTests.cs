@@ -149,18 +149,6 @@ namespace SysaVan.Tests
             }
         }
 
-        // A control of the page on top, by its x:Name (for what the page keeps hidden).
-        T Controle<T>(string nome) where T : Element
-        {
-            T controle = null;
-            cel.Telefone.Laco.Send(_ =>
-            {
-                var topo = cel.Telefone.Tela.Topo();
-                controle = (T)topo.GetType().GetField(nome, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(topo);
-            }, null);
-            return controle;
-        }
-
         [Fact]
         public void J36_PixChargeForTheRemainderAndItsDeposit()
         {
@@ -169,7 +157,7 @@ namespace SysaVan.Tests
             Avanca(0, 1);
             cel.Comando("type EditDinheiro 1999");
             // "Gerar Pix" sits in a frame PagamentoPepino.xaml hides (IsVisible="False"): its button is pressed directly.
-            cel.Telefone.Laco.Send(_ => ((IButtonController)Controle<Button>("btgerapix")).SendClicked(), null);
+            cel.Telefone.Laco.Send(_ => ((IButtonController)cel.Controle<Button>("btgerapix")).SendClicked(), null);
 
             var tela = cel.Comando("show");
             Assert.Contains("=== GeradorDePix", tela);
@@ -178,7 +166,7 @@ namespace SysaVan.Tests
             Assert.DoesNotContain("[Gerar]", tela);
             var cobranca = nuvem.Linhas("pix").Single();
             Assert.Equal(("160.01", "chave-7"), ((string)cobranca["Valor"], (string)cobranca["Chave"]));
-            Assert.IsType<StreamImageSource>(Controle<Image>("imagemqrcode").Source);
+            Assert.IsType<StreamImageSource>(cel.Controle<Image>("imagemqrcode").Source);
 
             Assert.Contains(">> ALERTA Atenção!!!: Pagamento Não Localizado!", cel.Comando("tap Verificar Pagamento"));
             cel.Comando("OK");
