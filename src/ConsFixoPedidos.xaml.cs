@@ -42,9 +42,8 @@ namespace SysaVan
         }
         void AtualizaPedidos(System.Object sender,System.EventArgs args)
         {
-            // Replaces the page-wide BindingContext. After this, both tabs bind ItemsDaLista from
-            // the orders view model, so the areas tab no longer shows the areas list.
-            this.BindingContext = new ViewModel.FixoPedidosConsultaViewModel(CodPracaSelecionada);
+            // Only the orders list takes the new context, so the areas tab keeps the areas list.
+            listapedidos.BindingContext = new ViewModel.FixoPedidosConsultaViewModel(CodPracaSelecionada);
         }
 
         /// <summary>

@@ -48,9 +48,8 @@ namespace SysaVan
 
         private void AtualizaPepinos(object sender, EventArgs args)
         {
-               // Replacing the page's BindingContext also swaps the areas list's source, since
-               // both lists bind ItemsDaLista on the inherited context.
-               this.BindingContext = new FixoPepinosConsultaViewModel(CodPracaSelecionada);
+               // Only the debts list takes the new context, so the areas list keeps its own.
+               listapepinos.BindingContext = new FixoPepinosConsultaViewModel(CodPracaSelecionada);
         }
 
         public async void SelecionaPepino(object sender, ItemTappedEventArgs e)

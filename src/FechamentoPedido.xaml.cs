@@ -290,6 +290,7 @@ namespace SysaVan
                 foreach (var conexaoopconfigsistema in responseconfigsistema.ToList())
                 {
                     tipoReciboImpressora = conexaoopconfigsistema.TipoReciboImpressora;
+                    nomevendedornosistema = conexaoopconfigsistema.nomevendedor;
                 }
 
                 if (tipoReciboImpressora == "59")
@@ -310,9 +311,6 @@ namespace SysaVan
         void comprovantepedidoaberto59linhas()
         {
 
-            // nomevendedornosistema is only read from config_sistema by the closing-receipt
-            // builders. On this path it holds what an earlier closing print on this page left
-            // there, or nothing.
             textodocomprovantefechamento = nomedaempresa + Environment.NewLine + "RE-IMPRESSAO PEDIDO CONFIRMADO" + Environment.NewLine +
 
                           "Vendedor:" + nomevendedornosistema + Environment.NewLine +

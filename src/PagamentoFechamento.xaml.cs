@@ -466,7 +466,7 @@ namespace SysaVan
             p.datafechamento = DateTime.Today;
             if (StatusParaGravar == "PEPINO")
             {
-                p.totalpepino = valordiferenca;
+                p.totalpepino = Math.Round(valordiferenca, 2);
             }
             con.consqlite.Update(p);
         }

@@ -285,7 +285,7 @@ namespace SysaVan
         {
             string busca = codbarras;
 
-            int valor;
+            long valor;
 
             // In "PROPRIO" mode only 13-character codes are cut down. Shorter codes are searched
             // as typed.
@@ -293,11 +293,11 @@ namespace SysaVan
             {
                 if (busca.Length == 13)
                 {
-                    // The Int32 round trip drops leading zeros. For example, "2000123400005" with
+                    // The Int64 round trip drops leading zeros. For example, "2000123400005" with
                     // a start of 1 and length 6 gives "000123", which becomes "123". The slice
-                    // must be numeric, or Convert.ToInt32 throws.
+                    // must be numeric, or Convert.ToInt64 throws.
                     busca = busca.Substring(CodBarrasProprioInicio, CodBarrasProprioQuantCopiar);
-                    valor = Convert.ToInt32(busca);
+                    valor = Convert.ToInt64(busca);
                     busca = valor.ToString();
                 }
             }
@@ -308,11 +308,10 @@ namespace SysaVan
                 {
                     if (busca.Length == 13)
                     {
-                        // Drops the first and last characters of a 13-character code. The
-                        // remaining 11 digits must fit in an Int32 (up to 2147483647), or
-                        // Convert.ToInt32 throws OverflowException.
+                        // Drops the first and last characters of a 13-character code and reads
+                        // the remaining 11 digits as an Int64.
                         busca = busca.Substring(1, 11);
-                        valor = Convert.ToInt32(busca);
+                        valor = Convert.ToInt64(busca);
                         busca = valor.ToString();
                     }
                     else

@@ -183,11 +183,9 @@ namespace SysaVan
                     if (codigousartemp.Length == 13)
                     {
                         // A 13-character code keeps the 11 characters after the first, e.g.
-                        // "7891234567895" gives "89123456789". That number is larger than
-                        // int.MaxValue (2147483647), so Convert.ToInt32 throws OverflowException
-                        // for any such slice whose value exceeds it.
+                        // "7891234567895" gives "89123456789", read as a long.
                         codigousartemp = codigousartemp.Substring(1, 11);
-                        int numberx2 = Convert.ToInt32(codigousartemp);
+                        long numberx2 = Convert.ToInt64(codigousartemp);
                         codigousartemp = numberx2.ToString();
                     }
                     else

@@ -464,6 +464,7 @@ namespace SysaVan
                             foreach (Conexao.config_sistema consultar in consqlite.Query<Conexao.config_sistema>("select * from config_sistema").ToList())
                             {
                             tamanhodaimpressora = consultar.TipoReciboImpressora;
+                            nomevendedornosistema = consultar.nomevendedor;
                             }
                         }
                     }

@@ -190,7 +190,7 @@ namespace SysaVan
                 condicao.datafechamento = DateTime.Today;
                 if (StatusParaGravar == "PEPINO")
                 {
-                    condicao.totalpepino = valordiferenca;
+                    condicao.totalpepino = Math.Round(valordiferenca, 2);
                 }
 
                 consqlite.Update(condicao);

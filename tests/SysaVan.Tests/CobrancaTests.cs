@@ -220,7 +220,7 @@ namespace SysaVan.Tests
             Assert.Contains("Quantidade Máxima Atingida! 654321", tela);
             Assert.Equal(0.0, Itens501()[1].quantvendida);
             Assert.DoesNotContain("Quantidade Máxima", Passo("tap Fechar"));
-            Assert.Contains("Código Não Localizado! 999999", Passo("type EditPesquisaproduto 999999"));
+            Assert.Contains("Código Não Localizado! 89482913000", Passo("type EditPesquisaproduto 7894829130005"));
             Assert.Equal(2, Registro("Plugin.SimpleAudioPlayer.log").Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
 
             tela = Passo("type EditPesquisaprodutodesc Calc");
@@ -435,7 +435,7 @@ namespace SysaVan.Tests
             Semeia();
             AbreCobranca();
             Passo("tab 2");
-            Passo("type EditDinheiro 4000");
+            Passo("type EditDinheiro 4010");
 
             Assert.Contains("Deseja fechar o pedido com pepino?", Passo("tap Confirmar"));
             Assert.DoesNotContain("(desativado)", Passo("Não"));
@@ -443,7 +443,7 @@ namespace SysaVan.Tests
             Passo("tap Confirmar");
             Passo("Sim");
 
-            Assert.Equal(("PEPINO", 14.0, 40.0), (Pedido501().status, Pedido501().totalpepino, Pedido501().totaldinheiro));
+            Assert.Equal(("PEPINO", 13.9, 40.1), (Pedido501().status, Pedido501().totalpepino, Pedido501().totaldinheiro));
         }
 
         [Fact]
@@ -592,15 +592,16 @@ namespace SysaVan.Tests
             var tela = Passo("tap Avançar");
             Assert.Contains("=== PagamentoFechamento", tela);
             Assert.Contains("Total Restante\nR$ 5,00", Passo("type EditDinheiro 4000"));
-            Passo("type EditCheque 500");
+            Passo("type EditCheque 490");
 
-            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap Confirmar"));
+            Assert.Contains("Deseja fechar o pedido com pepino?", Passo("tap Confirmar"));
+            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("Sim"));
             var pedido = Pedido501();
-            Assert.Equal(("FECHADO", 40.0, 5.0, 5.0, 45.0, "NAO", DateTime.Today), (pedido.status, pedido.totaldinheiro, pedido.totalcheque, pedido.valorcomissao, pedido.totalvenda, pedido.nuvematualizada, pedido.datafechamento));
+            Assert.Equal(("PEPINO", 40.0, 4.9, 0.1, 5.0, 45.0, "NAO", DateTime.Today), (pedido.status, pedido.totaldinheiro, pedido.totalcheque, pedido.totalpepino, pedido.valorcomissao, pedido.totalvenda, pedido.nuvematualizada, pedido.datafechamento));
             using (var banco = cel.Banco())
             {
                 Assert.Equal(40, banco.Table<Conexao.dinheiro>().Single(d => d.origem == "PEDIDO" && d.numeroorigem == 501).valor);
-                Assert.Equal(5, banco.Table<Conexao.cheque>().Single(d => d.origem == "PEDIDO" && d.numeroorigem == 501).valor);
+                Assert.Equal(4.9, banco.Table<Conexao.cheque>().Single(d => d.origem == "PEDIDO" && d.numeroorigem == 501).valor);
             }
         }
 
@@ -660,8 +661,16 @@ namespace SysaVan.Tests
             Passo("Sim");
 
             var texto = File.ReadAllText(Path.Combine(cel.Casa, "outbox", "share-0001.txt"));
-            Assert.Contains("RE-IMPRESSAO PEDIDO CONFIRMADO", texto);
+            Assert.Contains("RE-IMPRESSAO PEDIDO CONFIRMADO\nVendedor:Beto", texto);
             Assert.Contains("T. Quant.: 6 / T. Itens : 2\nTotal Pedido : R$ 60,00", texto);
+
+            // The same receipt from the closing screen (FechamentoPedido).
+            Passo("tab 3");
+            Passo("tap Lançar Itens Cod. Barras");
+            Assert.Contains("=== FechamentoPedido", Passo("tap Atualizar o Fechamento"));
+            Passo("tap btimprimircompartilhar");
+            Passo("Sim");
+            Assert.Contains("RE-IMPRESSAO PEDIDO CONFIRMADO\nVendedor:Beto", File.ReadAllText(Path.Combine(cel.Casa, "outbox", "share-0002.txt")));
         }
     }
 }

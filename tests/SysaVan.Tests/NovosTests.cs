@@ -395,7 +395,7 @@ namespace SysaVan.Tests
             C("tap sub2.png");
             Assert.Equal(2, Item(1000).quantconferida);
 
-            Assert.Contains(">> ALERTA Atenção: Código Não Localizado! [OK]", C("type EditPesquisaproduto 999999"));
+            Assert.Contains(">> ALERTA Atenção: Código Não Localizado! [OK]", C("type EditPesquisaproduto 7894829130005"));
             C("OK");
             Assert.Contains("Play", File.ReadAllText(Path.Combine(cel.Casa, "Plugin.SimpleAudioPlayer.log")));
         }

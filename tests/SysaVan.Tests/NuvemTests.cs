@@ -252,12 +252,14 @@ namespace SysaVan.Tests
 
             Assert.Contains("item 0) CENTRO", cel.Comando("tap Pedidos Fixos"));
             Assert.Contains("item 0) MARIA SILVA", cel.Comando("item 0"));
+            Assert.Contains("item 0) CENTRO", cel.Comando("tab 0"));
+            Assert.Contains("item 0) MARIA SILVA", cel.Comando("item 0"));
             Assert.Contains("=== CompartilharPDF", cel.Comando("item 0"));
             Assert.Contains("=== MainPage", cel.Comando("tap Sim"));
 
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(cel.Casa, "outbox", "pedido.pdf"));
             var texto = string.Concat(pdf.GetPages().Select(p => p.Text));
-            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "7890000000011 - CAMISETA BASICA  03", "CALCA JEANS 42-- 01", "89,90", "RETORNO2024-12-01", "Retorno2024-12-01" })
+            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "30101 - CAMISETA BASICA M------- 03", "30301 - CALCA JEANS 42---------- 01", "89,90", "RETORNO2024-12-01", "Retorno2024-12-01" })
                 Assert.Contains(parte, texto);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xamarin.Forms;
 using Xunit;
 
@@ -187,13 +188,21 @@ namespace SysaVan.Tests
         [Fact]
         public void J38_SettlesAReceivableOfAnotherPraca()
         {
-            using var nuvem = new Nuvem();
+            // A second praça, NORTE, with one open account: choosing it, then CENTRO, lists each one's own.
+            using var nuvem = new Nuvem(d =>
+            {
+                d["pracas"].AsArray().Add(new JsonObject { ["IdPraca"] = "4", ["Nome"] = "NORTE", ["IdVendedor"] = "7" });
+                d["clientes"].AsArray().Add(new JsonObject { ["ID"] = "504", ["IdPraca"] = "4", ["Nome"] = "PEDRO REIS" });
+                d["contasreceber"].AsArray().Add(new JsonObject { ["IdRecebimento"] = "1003", ["IdCliente"] = "504", ["Valor"] = "30.00" });
+            });
             cel.Config(c => { c.DominioNuvem = nuvem.Endereco; c.id_vendedor = 7; });
             cel.Liga();
             cel.Comando("tap Pepino/Cheque");
 
             var tela = cel.Comando("tap Outras Praças");
-            Assert.Contains("item 0) CENTRO", tela);
+            Assert.Contains("item 1) NORTE", tela);
+            Assert.Contains("item 0) PEDRO REIS |  -  | 30,00", cel.Comando("item 1"));
+            Assert.Contains("item 0) CENTRO", cel.Comando("tab 0"));
             Assert.Contains("item 0) CARLA LIMA |  -  | 45,50", cel.Comando("item 0"));
             tela = cel.Comando("item 0");
             Assert.Contains(">> ALERTA Atenção: Confirma Quitar O Pepino De CARLA LIMA - 45,50", tela);
