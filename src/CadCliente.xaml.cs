@@ -442,9 +442,10 @@ namespace SysaVan
                                 var idpedidonosqlite = dado.Id.ToString();
                                 con.AbrirConSqLite();
                                 con.consqlite.CreateTable<Conexao.clientes>();
-                                // The customer is looked up again by CPF to get the Id that SQLite
-                                // assigned on insert. The order is then linked to that Id.
-                                var produtinhosqlitecliente = con.consqlite.Query<Conexao.clientes>("select * from clientes where cpf like ?", EditCPF.Text).ToList();
+                                // The customer just saved is looked up by the Id that SQLite
+                                // assigned on insert (a CPF such as "999" may repeat). The order
+                                // is then linked to that Id.
+                                var produtinhosqlitecliente = con.consqlite.Query<Conexao.clientes>("select * from clientes where Id = ?", ClienteTemporario.Id).ToList();
                                 foreach (var dadocliente in produtinhosqlitecliente)
                                 {
 

@@ -29,7 +29,8 @@ namespace SysaVan
                 var listdados01 = consqlite01.Query<Conexao.config_sistema>("select * from config_sistema");
                 foreach (var Dados01 in listdados01.ToList())
                 {
-                    if (Dados01.UtilizarKitPersonalizadoOuVazio != "SIM")
+                    // The Menu's browse (CONSKITS) always shows the kit list.
+                    if (Dados01.UtilizarKitPersonalizadoOuVazio != "SIM" && idclienteselecionado != "CONSKITS")
                     {
                         // The zero-length timer defers the jump until after the constructor
                         // returns, because the page is not yet on the navigation stack while it is
@@ -63,9 +64,9 @@ namespace SysaVan
 
         public async void ExecutaTelaQuantKitDireto()
         {
-            // "0" as the third argument means no existing order. SelecionaKit passes
-            // idpedaddkitpersonal in this slot only for "ADDKITPEDIDO".
-            await Navigation.PushAsync(new SelecionaQuantDeKits(idkitselecionado, idclienteselecionado, "0"));
+            // As in SelecionaKit, the third argument is the order being edited for
+            // "ADDKITPEDIDO"; the other modes' callers pass "0" there (no existing order).
+            await Navigation.PushAsync(new SelecionaQuantDeKits(idkitselecionado, idclienteselecionado, idpedaddkitpersonal));
         }
 
         #region Botao Voltar

@@ -17,7 +17,8 @@ namespace SysaVan
     {
         /// <summary>
         /// Builds textodocomprovante for the narrow printer, with the description and the
-        /// quantity/price on separate lines. textodocomprovanteinicio keeps only the header.
+        /// quantity/price on separate lines, and textodocomprovantePDF for the PDF.
+        /// textodocomprovanteinicio keeps only the header.
         /// Zero-quantity items are still listed here, and cont counts every row.
         /// </summary>
         private void comprovante59linhas()
@@ -102,6 +103,10 @@ namespace SysaVan
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "\u001B!0" + "RETORNO" + Environment.NewLine + dataretornoimpressao.Substring(0, 10);
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "\u001B!\0" + "*** Saldo Devedor ***" + Environment.NewLine + (valortotalpepinosataulizado).ToString("C") + Environment.NewLine;
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + observacaopadraosac;
+                // The PDF gets this same text up to the standard note, without the printer
+                // control codes; the stub below is for the printer only, as on the other sizes.
+                textodocomprovantePDF = (textodocomprovante + textodocomprovantefim).Replace("\u001B!\0", "").Replace("\u001B!0", "");
+                DataRetornoPDF = dataretornoimpressao.Substring(0, 10);
                 using (SQLiteConnection conn10 = new SQLiteConnection(classeconexao.bancosqlite))
                 {
                     conn10.CreateTable<Conexao.clientes>();

@@ -311,10 +311,14 @@ namespace SysaVan.Tests
             using var nuvem = new Nuvem();
             Grava(new Conexao.carga { Status = "DIGITADO", Id_firebird = 102 },
                 new Conexao.kit_personalizados { Id_kit_firebird = 601, Id_carga = 102, identificacao_kit = "KIT VERAO" },
-                new Conexao.itens_kit_personalizado { Id_kit_firebird = 601, Id_produto = 9 }, new Conexao.produto { idprodutofirebird = 9, descricao = "VELHO" });
-            Menu(c => { c.DominioNuvem = nuvem.Endereco; c.id_vendedor = 7; c.UtilizarKitPersonalizadoOuVazio = "SIM"; });
+                new Conexao.itens_kit_personalizado { Id_kit_firebird = 601, Id_produto = 9 }, new Conexao.produto { idprodutofirebird = 9, descricao = "VELHO" },
+                new Conexao.kit_personalizados { Id_kit_firebird = 0, Id_carga = 102, identificacao_kit = "PADRAO" });
+            // "Utilizar Kit Personalizado" left empty, as on a first start: the browse still lists the kits.
+            Menu(c => { c.DominioNuvem = nuvem.Endereco; c.id_vendedor = 7; });
 
-            Assert.Contains("KIT VERAO", cel.Comando("tap Consultar Kits Personalizados"));
+            var lista = cel.Comando("tap Consultar Kits Personalizados");
+            Assert.Contains("=== ConsultaKitsPersonalizados", lista);
+            Assert.Contains("KIT VERAO", lista);
             Assert.Contains("VELHO", cel.Comando("item 0"));
             Assert.Contains("Importação Finalizada!", cel.Comando("tap Re-Importar"));
             var tela = cel.Comando("OK");

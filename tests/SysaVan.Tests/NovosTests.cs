@@ -78,6 +78,13 @@ namespace SysaVan.Tests
             }
         }
 
+        // KIT VERAO becomes the load's standard kit (Id_kit_firebird 0), which ConsultaKitsPersonalizados opens by itself,
+        // without its list, when custom kits are off.
+        void KitPadrao()
+        {
+            using (var b = cel.Banco()) { b.Execute("update kit_personalizados set Id_kit_firebird = 0"); b.Execute("update itens_kit_personalizado set Id_kit_firebird = 0"); }
+        }
+
         // Home → Novos → the order's row (the list is ordered by client name).
         string Abre()
         {
@@ -174,7 +181,7 @@ namespace SysaVan.Tests
         public void J04_SemKitPersonalizadoAbreOKitZeroSozinho()
         {
             Viagem(c => c.UtilizarKitPersonalizadoOuVazio = "NAO");
-            using (var b = cel.Banco()) { b.Execute("update kit_personalizados set Id_kit_firebird = 0"); b.Execute("update itens_kit_personalizado set Id_kit_firebird = 0"); }
+            KitPadrao();
             cel.Liga();
             C("tap Novos");
 
@@ -290,23 +297,31 @@ namespace SysaVan.Tests
             C("type EditCPF " + cpf);
         }
 
-        [Fact]
-        public void J07_ClienteNovoEntraNoPedido()
+        // "999" (no CPF) may repeat: MARIA and JOSE have it too.
+        [Theory]
+        [InlineData("111.444.777-35")]
+        [InlineData("999")]
+        public void J07_ClienteNovoEntraNoPedido(string cpf)
         {
             Viagem();
+            Environment.SetEnvironmentVariable("SYSAVAN_GPS", "-23.55;-46.63");
             cel.Liga();
             C("tap Novos");
             C("tap Novo Pedido");
             C("tap Pedido Vazio");
             Assert.Contains("=== CadCliente", C("tap Novo"));
-            FichaNova("111.444.777-35");
+            FichaNova(cpf);
             var tela = C("tap Salvar");
 
             Assert.Contains("=== TabConfirmaPedido", tela);
             Assert.Contains("Joao DAvila", tela);
             var cliente = Linha<Conexao.clientes>(3);
-            Assert.Equal(("Joao DAvila", "Rua Tres", "111.444.777-35", 0.0, "NAO"), (cliente.nome, cliente.endereco, cliente.cpf, cliente.idclientefirebird, cliente.bloqueadovenda));
+            Assert.Equal(("Joao DAvila", "Rua Tres", cpf, 0.0, "NAO"), (cliente.nome, cliente.endereco, cliente.cpf, cliente.idclientefirebird, cliente.bloqueadovenda));
             Assert.Equal(3, Linha<Conexao.pedido>(1).idcliente);
+            // Only the client just saved is located and shown, once: back returns to the form.
+            Assert.Equal(("-23.55", "-46.63"), (cliente.LatitudeEnd, cliente.LongitudeEnd));
+            Assert.Null(Linha<Conexao.clientes>(1).LatitudeEnd);
+            Assert.Contains("=== CadCliente", C("back"));
         }
 
         [Fact]
@@ -468,19 +483,27 @@ namespace SysaVan.Tests
             Assert.Equal((2.0, 50.0), (Item(3002).quantconferida, Item(3002).valorunit));
         }
 
-        [Fact]
-        public void J12_OutroKitSomaAosItensDoPedido()
+        [Theory]
+        [InlineData("SIM")]
+        [InlineData("NAO")]
+        public void J12_OutroKitSomaAosItensDoPedido(string kitPersonalizado)
         {
-            Viagem();
+            Viagem(c => c.UtilizarKitPersonalizadoOuVazio = kitPersonalizado);
             Pedido();
+            if (kitPersonalizado == "NAO") KitPadrao();
             Abre();
             C("tab 2");
             Assert.Contains("Deseja Adicionar Outro Kit Ao Pedido?", C("tap Adicionar Kit Personalizado"));
-            Assert.Contains("item 0) KIT VERAO", C("Sim"));
-            C("item 0");
+            if (kitPersonalizado == "SIM")
+            {
+                Assert.Contains("item 0) KIT VERAO", C("Sim"));
+                C("item 0");
+            }
+            else Assert.Contains("=== SelecionaQuantDeKits", C("Sim"));
             var tela = C("tap Confirmar");
 
             Assert.Contains("=== TabConfirmaPedido", tela);
+            Assert.Contains("Cod. Pedido : " + Numero, tela);
             Assert.Equal(4, Item(1000).quantconferida);
             Assert.Equal(1, Item(3001).quantidade);
             Assert.Equal(2, Linha<Conexao.kit_personalizados>(1).quant_kit_na_carga);
@@ -700,10 +723,12 @@ namespace SysaVan.Tests
             return C("tap Confirmar");
         }
 
-        [Fact]
-        public void J17_PdfDoPedidoEPromissoria()
+        [Theory]
+        [InlineData("80")]
+        [InlineData("59")]
+        public void J17_PdfDoPedidoEPromissoria(string papel)
         {
-            Confirmado(c => { c.Proissoria_Credor = "LOJA TESTE LTDA"; c.Proissoria_CPF = "111.444.777-35"; });
+            Confirmado(c => { c.Proissoria_Credor = "LOJA TESTE LTDA"; c.Proissoria_CPF = "111.444.777-35"; c.TipoReciboImpressora = papel; });
             C("tap Promissória");
             var promissoria = File.ReadAllText(Compartilhados().Last());
             foreach (var parte in new[] { "Promissória", "LOJA TESTE LTDA", "111.444.777-35", "cinquenta e três reais", "Emitente (Devedor): MARIA SILVA" })
@@ -714,6 +739,13 @@ namespace SysaVan.Tests
             Assert.Contains("=== MainPage", C("tap Sim"));
             var pdf = Path.Combine(cel.Casa, "outbox", "pedido.pdf");
             Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            using (var documento = UglyToad.PdfPig.PdfDocument.Open(pdf))
+            {
+                var texto = string.Concat(documento.GetPages().Select(p => p.Text));
+                var retorno = DateTime.Today.AddDays(45).ToString("dd/MM/yyyy");
+                foreach (var parte in new[] { "LOJA TESTE", "Pedido: " + Numero, "MARIA SILVA", "CAMISA POLO", "BERMUDA JEANS", R(53), "RETORNO" + retorno, "OBRIGADO", "Retorno" + retorno })
+                    Assert.Contains(parte, texto);
+            }
             Assert.Contains("Compartilhar PDF", File.ReadAllText(Path.Combine(cel.Casa, "Xamarin.Essentials.log")));
         }
 
