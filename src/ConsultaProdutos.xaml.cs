@@ -81,7 +81,7 @@ namespace SysaVan
         }
         private async void clickbotaovoltar(object sender, EventArgs args)
         {
-            if (nomecli == "ALTERAPRECO")
+            if (nomecli == "ALTERAPRECO" || nomecli == "VAZIO")
             {
                 await Navigation.PopAsync();
             }

@@ -925,7 +925,10 @@ namespace SysaVan
                         quantidade = Convert.ToDouble(result[3]),
                         idgrade = Convert.ToInt32(result[4]),
                         valorunit = Convert.ToDouble(result[5]),
-                        data = Convert.ToDateTime(result[6])
+                        data = Convert.ToDateTime(result[6]),
+                        // Description and barcode come from the product and size rows this import already stored.
+                        descricaoproduto = con.consqlite.ExecuteScalar<string>("select descricao from produto where idprodutofirebird = ?", Convert.ToInt32(result[1])),
+                        codbarrasgrade = con.consqlite.ExecuteScalar<string>("select codbarras from gradeproduto where idgradefirebird = ?", Convert.ToInt32(result[4]))
                     };
                     try
                     {

@@ -497,7 +497,6 @@ namespace SysaVan
         async private void telaprodutos(object sender, System.EventArgs args)
         {
 
-            this.Navigation.RemovePage(this);
             await this.Navigation.PushAsync(new ConsultaProdutos("0","VAZIO",""));
 
         }

@@ -1,7 +1,9 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
+using Shiny;
 using Shiny.BluetoothLE;
 using Xamarin.Forms;
 
@@ -17,6 +19,7 @@ namespace SysaVan.ViewModel
 
         bool isscanning;
         IPeripheral selectedperipheral;
+        IDisposable scan;
 
         public ObservableCollection<IPeripheral> Peripherals { get; } = new ObservableCollection<IPeripheral>();
         public ICommand GetDeviceListCommand { get; }
@@ -28,10 +31,17 @@ namespace SysaVan.ViewModel
                 IsScanning = !IsScanning;
                 if (IsScanning)
                 {
-                    foreach (var peripheral in StandInPrinters.All.Where(p => !Peripherals.Any(x => x.Uuid == p.Uuid)))
+                    scan = ShinyHost.Resolve<IBleManager>().ScanForUniquePeripherals().Subscribe(peripheral => Device.BeginInvokeOnMainThread(() =>
                     {
-                        Peripherals.Add(peripheral);
-                    }
+                        if (!Peripherals.Any(x => x.Uuid == peripheral.Uuid))
+                        {
+                            Peripherals.Add(peripheral);
+                        }
+                    }));
+                }
+                else
+                {
+                    scan?.Dispose();
                 }
             });
         }

@@ -1,4 +1,5 @@
 // Stand-in for Shiny.BluetoothLE's IPeripheral and IGattCharacteristic: a Bluetooth printer whose written bytes go to $HOME/impressora-<name>.prn.
+// Its IBleManager (from ShinyHost.Resolve) scans and finds that printer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,18 @@ namespace Shiny.BluetoothLE
     public static class StandInPrinters
     {
         public static IReadOnlyList<IPeripheral> All { get; } = new IPeripheral[] { new PrinterPeripheral("IMPRESSORA-BT") };
+    }
+
+    public interface IBleManager
+    {
+        // An extension over Scan(ScanConfig config = null) in Shiny: each peripheral in reach once.
+        IObservable<IPeripheral> ScanForUniquePeripherals();
+    }
+
+    internal class BleManager : IBleManager
+    {
+        public IObservable<IPeripheral> ScanForUniquePeripherals() =>
+            new Observavel<IPeripheral>((o, ativa) => { foreach (var p in StandInPrinters.All) if (ativa()) o.OnNext(p); });
     }
 
     internal class PrinterPeripheral : IPeripheral
@@ -120,8 +133,11 @@ namespace Shiny.BluetoothLE
 
 namespace Shiny
 {
-    // The app only imports this namespace.
-    internal static class ShinyNamespace { }
+    // Shiny's service host: the app resolves its IBleManager here.
+    public static class ShinyHost
+    {
+        public static T Resolve<T>() => (T)(object)new BluetoothLE.BleManager();
+    }
 }
 
 namespace Shiny.BluetoothLE.Connection

@@ -353,6 +353,7 @@ namespace SysaVan.Tests
             Assert.Contains("=== ConsultaProdutos", cel.Comando("tap Produtos"));
 
             Assert.Contains("CAMISETA BASICA", cel.Comando("type editpesquisa cami"));
+            Assert.StartsWith("=== Menu", cel.Comando("tap Confirmar/Retornar Para Pedido"));
         }
 
         [Fact]
