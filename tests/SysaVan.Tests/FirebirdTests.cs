@@ -74,7 +74,7 @@ namespace SysaVan.Tests
                 Assert.Equal(new[] { "1000 CONFIRMADO", "1001 PEPINO" }, banco.Table<Conexao.pedido>().ToList().Select(p => p.idpedidofirebird + " " + p.status).OrderBy(n => n));
                 Assert.Equal(new[] { "1000 MARIA DA CONCEIÇÃO", "1001 ANA D'ÁVILA" }, banco.Table<Conexao.pedido>().ToList().OrderBy(p => p.idpedidofirebird).Select(p => p.idpedidofirebird + " " + banco.Get<Conexao.clientes>(p.idcliente).nome));
                 Assert.Equal(new[] { 1.0, 3.0 }, banco.Table<Conexao.itenspedido>().ToList().Select(i => i.quantvendida).OrderBy(q => q));
-                Assert.Equal(new[] { "BLUSA MALHA 7890000006001", "CALÇA JEANS 7890000006025" }, banco.Table<Conexao.itenspedido>().ToList().Select(i => i.descricaoproduto + " " + i.codbarrasgrade).OrderBy(n => n));
+                Assert.Equal(new[] { "BLUSA MALHA 60001", "CALÇA JEANS 60201" }, banco.Table<Conexao.itenspedido>().ToList().Select(i => i.descricaoproduto + " " + i.codbarrasgrade).OrderBy(n => n));
                 Assert.Equal(35.50, banco.Table<Conexao.contas_receber>().Single().valor);
                 Assert.Equal(10, banco.Table<Conexao.config_comissao>().Single().porcentagem01);
             }
