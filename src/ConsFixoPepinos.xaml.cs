@@ -111,7 +111,9 @@ namespace SysaVan
                         // Marks the customer as coming from an area other than the one loaded on
                         // the device.
                         inscli.ClienteOutraPraca = "SIM";
-                        con.consqlite.Insert(inscli);
+                        // One clientes row per client: added only when the phone doesn't hold it yet.
+                        if (con.consqlite.Query<Conexao.clientes>("select * from clientes where idclientefirebird = ?", inscli.idclientefirebird).Count == 0)
+                            con.consqlite.Insert(inscli);
 
                         // Runs without await, so the batch is created and navigation happens after
                         // this handler returns.

@@ -21,6 +21,8 @@ namespace SysaVan
             BindingContext = new SysaVan.ViewModel.KitPesonalizadoConsultaViewModel();
             this.idclienteselecionado = idcliente;
             this.idpedaddkitpersonal = idpedidoaddkit;
+            // The Menu's browse and the add-kit mode have no empty order to start.
+            brconfirmar.IsVisible = idclienteselecionado != "CONSKITS" && idclienteselecionado != "ADDKITPEDIDO";
 
             using (SQLiteConnection consqlite01 = new SQLiteConnection(classeconexao.bancosqlite, true))
             {

@@ -81,7 +81,7 @@ namespace SysaVan
         }
         private async void clickbotaovoltar(object sender, EventArgs args)
         {
-            if (nomecli == "ALTERAPRECO" || nomecli == "VAZIO")
+            if (nomecli == "ALTERAPRECO" || nomecli == "VAZIO" || nomecli == "KITPERSONALIZADO")
             {
                 await Navigation.PopAsync();
             }

@@ -166,7 +166,7 @@ namespace SysaVan
 
                         //Antes Perguntar Se Deseja Realmente Ir Para o Proximo Item
 
-                        var Result = await DisplayAlert("Confirmar Lanaçamento Do Item?", ultimoprodutolido, "Sim", "Não");
+                        var Result = await DisplayAlert("Confirmar Lanaçamento Do Item?", p.descricao + " " + g.tamanhoprod, "Sim", "Não");
 
                         if (Result.ToString() == "True")
                         {

@@ -124,7 +124,10 @@ namespace SysaVan
                 BtAbreDadosCliente.IsVisible = false;
                 BtAlterarCliente.IsVisible = false;
                 BtAddProdMenu.IsVisible = false;
+                BtAddKitPersonal.IsVisible = false;
                 BtExcluirpEdido.IsVisible = false;
+                // The code search's frame, with its entry and search icon.
+                ((View)EditPesquisaproduto.Parent.Parent).IsVisible = false;
                 startDatePicker.IsEnabled = false;
             }
         }

@@ -165,13 +165,12 @@ namespace SysaVan
                 if (codigousartemp.Length == 13)
                 {
                     // Substring throws if CodBarrasProprioInicio + CodBarrasProprioQuantCopiar
-                    // exceeds 13, and Convert.ToInt32 throws on non-digits or values above
-                    // int.MaxValue; neither is caught here.
+                    // exceeds 13, and Convert.ToInt64 throws on non-digits; neither is caught here.
                     codigousartemp = codigousartemp.Substring
                        (CodBarrasProprioInicio, CodBarrasProprioQuantCopiar);
-                    // Round-tripping through int drops leading zeros, e.g. "000123" becomes "123",
+                    // Round-tripping through long drops leading zeros, e.g. "000123" becomes "123",
                     // so stored codes must be kept without leading zeros.
-                    int numberx2 = Convert.ToInt32(codigousartemp);
+                    long numberx2 = Convert.ToInt64(codigousartemp);
                     codigousartemp = numberx2.ToString();
                 }
             }

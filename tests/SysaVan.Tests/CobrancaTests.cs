@@ -267,7 +267,7 @@ namespace SysaVan.Tests
             Assert.Contains("=== LancaItensLeitorCodBarras", Passo("tap Lançar Itens Cod. Barras"));
 
             Assert.Contains("LEITOR", Passo("tap Câmera"));
-            Assert.Contains("Confirmar Lanaçamento Do Item?", Passo("123456"));
+            Assert.Contains("Confirmar Lanaçamento Do Item?: Blusa ", Passo("123456"));
             Assert.Contains("LEITOR", Passo("Sim"));
             Assert.Contains("123456 Blusa", Passo(""));
             Passo("tap Leitor Externo");
@@ -638,7 +638,8 @@ namespace SysaVan.Tests
         [Fact]
         public void J25_QuantityPanelReturnsUpToWhatWasSold()
         {
-            Semeia(c => c.AbreTelaQuantNoBipe = "SIM");
+            // Own labels (PROPRIO): a 13-digit scan is cut at the page's defaults, start 1, 11 digits.
+            Semeia(c => { c.AbreTelaQuantNoBipe = "SIM"; c.TipoCodBarrasUsado = "PROPRIO"; });
             AbreCobranca();
 
             Assert.Contains("Blusa\nQuant. Para Adicionar Em Devolvido\nentrada #Editaddquant", Passo("type EditPesquisaproduto 123456"));
@@ -649,6 +650,12 @@ namespace SysaVan.Tests
             Passo("type EditPesquisaproduto 123456");
             Assert.Contains("Blusa | E | 4 | B | 0 | D | 3", Passo("type Editaddquant 3"));
             Assert.Equal((1.0, 3.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
+
+            Passo("type EditPesquisaproduto 7894829130005");
+            Assert.Contains("Código Não Localizado! 89482913000", Passo("type Editaddquant 1"));
+            Passo("tap Fechar");
+            Passo("type EditPesquisaproduto 1000001234567");
+            Assert.Contains("Blusa | E | 4 | B | 0 | D | 4", Passo("type Editaddquant 1"));
         }
 
         [Fact]

@@ -291,6 +291,12 @@ namespace SysaVan.Tests
             var tela = cel.Comando("3");
             Assert.Contains("=== CadKitPersonalizado", tela);
             Assert.Equal(2, tela.Split("CAMISETA BASICA").Length - 1);
+            // Leaving the search without a choice goes back to the kit as it was.
+            cel.Comando("pick picker 1");
+            Assert.Contains("=== ConsultaProdutos", cel.Comando("type EditPesquisaproduto CAMISETA"));
+            tela = cel.Comando("tap btvoltarnomeframe");
+            Assert.Contains("=== CadKitPersonalizado", tela);
+            Assert.Equal(2, tela.Split("CAMISETA BASICA").Length - 1);
 
             Assert.Contains("Identificação Do Kit", cel.Comando("tap Confirmar"));
             Assert.Contains("Kit de utilização única?", cel.Comando("KIT PRAIA"));
@@ -319,6 +325,7 @@ namespace SysaVan.Tests
             var lista = cel.Comando("tap Consultar Kits Personalizados");
             Assert.Contains("=== ConsultaKitsPersonalizados", lista);
             Assert.Contains("KIT VERAO", lista);
+            Assert.DoesNotContain("Pedido Vazio", lista);
             Assert.Contains("VELHO", cel.Comando("item 0"));
             Assert.Contains("Importação Finalizada!", cel.Comando("tap Re-Importar"));
             var tela = cel.Comando("OK");

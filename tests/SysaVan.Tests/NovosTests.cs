@@ -496,7 +496,9 @@ namespace SysaVan.Tests
             Assert.Contains("Deseja Adicionar Outro Kit Ao Pedido?", C("tap Adicionar Kit Personalizado"));
             if (kitPersonalizado == "SIM")
             {
-                Assert.Contains("item 0) KIT VERAO", C("Sim"));
+                var lista = C("Sim");
+                Assert.Contains("item 0) KIT VERAO", lista);
+                Assert.DoesNotContain("Pedido Vazio", lista);
                 C("item 0");
             }
             else Assert.Contains("=== SelecionaQuantDeKits", C("Sim"));
@@ -769,8 +771,11 @@ namespace SysaVan.Tests
             Pedido("CONFIRMADO");
             using (var b = cel.Banco()) b.Execute("update pedido set data_retorno = ?", DateTime.Today.AddDays(30));
             Abre();
-            Assert.Contains("=== TabConfirmaPedido", C("tap Visualizar Pedido"));
+            var tela = C("tap Visualizar Pedido");
+            Assert.Contains("=== TabConfirmaPedido", tela);
+            Assert.DoesNotContain("#EditPesquisaproduto:", tela);
             Assert.DoesNotContain("[Confirmar]", C("tab 1"));
+            Assert.DoesNotContain("Adicionar Kit Personalizado", C("tab 2"));
             C("tab 0");
             C("tap compartilhar.png");
 

@@ -194,6 +194,7 @@ namespace SysaVan.Tests
                 d["pracas"].AsArray().Add(new JsonObject { ["IdPraca"] = "4", ["Nome"] = "NORTE", ["IdVendedor"] = "7" });
                 d["clientes"].AsArray().Add(new JsonObject { ["ID"] = "504", ["IdPraca"] = "4", ["Nome"] = "PEDRO REIS" });
                 d["contasreceber"].AsArray().Add(new JsonObject { ["IdRecebimento"] = "1003", ["IdCliente"] = "504", ["Valor"] = "30.00" });
+                d["contasreceber"].AsArray().Add(new JsonObject { ["IdRecebimento"] = "1004", ["IdCliente"] = "503", ["Valor"] = "15.00" });
             });
             cel.Config(c => { c.DominioNuvem = nuvem.Endereco; c.id_vendedor = 7; });
             cel.Liga();
@@ -219,6 +220,18 @@ namespace SysaVan.Tests
                 Assert.Equal(("CARLA LIMA", "SIM"), banco.Table<Conexao.clientes>().Select(c => (c.nome, c.ClienteOutraPraca)).Single());
                 Assert.Equal("FINALIZADO", banco.Table<Conexao.recebimentomult>().Single().status);
             }
+
+            // Her second debt: still one clientes row, and each receipt listed once.
+            cel.Comando("tap Pepino/Cheque");
+            cel.Comando("tap Outras Praças");
+            Assert.Contains("item 2) CARLA LIMA |  -  | 15,00", cel.Comando("item 0"));
+            cel.Comando("item 2");
+            cel.Comando("Sim");
+            cel.Comando("type EditDinheiro 1500");
+            cel.Comando("tap Confirmar");
+            cel.Comando("tap Pepino/Cheque");
+            Assert.Equal(2, cel.Comando("tap Recebido").Split("CARLA LIMA").Length - 1);
+            using (var banco = cel.Banco()) Assert.Single(banco.Table<Conexao.clientes>());
         }
 
         // Ana's two accounts received together in 9999999: 150 in cash and 30 by card.
