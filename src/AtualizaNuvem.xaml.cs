@@ -191,7 +191,7 @@ namespace SysaVan
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    // Exceptions raised before a sender's first await are swallowed here, so the
+                    // Exceptions raised by a sender are swallowed in the sender or here, so the
                     // confirmation below still runs and can queue the operation.
                     try {
                         // Defaults used when config_sistema has no rows: vendor "0" and the
@@ -391,6 +391,8 @@ namespace SysaVan
         /// </summary>
         async void enviajsonclientealterado(string codclientesqlite)
         {
+            try
+            {
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.clientes>();
             List<Conexao.clientes> RecuperaCliente = con.consqlite.Query<Conexao.clientes>("select * from clientes where Id = ?", codclientesqlite);
@@ -432,12 +434,16 @@ namespace SysaVan
                 }
 
             }
+            }
+            catch { }
         }
         /// <summary>
         /// Sends only the order id, vendor and data_retorno as NovaDataRetorno; one post per
         /// matching pedido row.
         /// </summary>
         async void enviajsonpedidotransferido(string pedidoparajson) {
+            try
+            {
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.pedido>();
             List<Conexao.pedido> RecuperaPedido2 = con.consqlite.Query<Conexao.pedido>("select * from pedido where idpedidofirebird = ?", pedidoparajson);
@@ -467,6 +473,8 @@ namespace SysaVan
                 }
 
             }
+            }
+            catch { }
         }
         /// <summary>
         /// Sends a new order as a header, with the customer's data embedded, followed by its items.
@@ -474,6 +482,8 @@ namespace SysaVan
         /// </summary>
         async void enviajsonpedidonovo(string pedidoparajson)
         {
+            try
+            {
             // Recupera Chave Pedido Novo
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.pedido>();
@@ -591,6 +601,8 @@ namespace SysaVan
             {
                 statussincronizacao = "FALHA";
             }
+            }
+            catch { }
         }
         /// <summary>
         /// One JSON row per contas_receber entry settled by this receipt. The receipt's cash,
@@ -599,6 +611,8 @@ namespace SysaVan
         /// </summary>
         async void enviajsoncontarecebida(string idrecebmultjson)
         {
+            try
+            {
 
             List<jsonrecebmult> listajsonrecebimentomult = new List<jsonrecebmult>();
 
@@ -649,6 +663,8 @@ namespace SysaVan
                 statussincronizacao = "FALHA";
             }
             
+            }
+            catch { }
         }
         /// <summary>
         /// Sends a closed order as two posts: its items, each carrying the order status and totals,
@@ -657,6 +673,8 @@ namespace SysaVan
         /// </summary>
         async void enviajsonfechamento(string pedidoparajson)
         {
+            try
+            {
 
             // Recupera Dados Totais do Pedido Fechado
             con.AbrirConSqLite();
@@ -801,6 +819,8 @@ namespace SysaVan
                     statussincronizacao = "FALHA";
                 }
 
+            }
+            catch { }
         }
         void VerificaStatusProcedimento(string idvendedor, string idprocedimento, string tipo, string origem)
         {
@@ -833,6 +853,9 @@ namespace SysaVan
             {
                 var dominiows = DominioPadrao + "/confirmastatusprocedimento.php?idvendedor=" + idvendedor + "&idprocedimento=" + idprocedimento + "&tipo=" + tipo;
                 var content = await _client.GetStringAsync(dominiows);
+                // Other confirmations may have run during the await, so the shared results start over here.
+                statussincronizacao = "FALHA";
+                statuspedidodeletado = "NAO";
                 // A body of the literal text "null" is treated as no confirmation. That path, a
                 // failed request and a parse error all record the procedure as not confirmed.
                 if (content != "null")
@@ -1027,7 +1050,7 @@ namespace SysaVan
                 }
                 
             }
-            catch { registra_sucesso_erro_nuvem(idprocedimento, origem); }
+            catch { statussincronizacao = "FALHA"; registra_sucesso_erro_nuvem(idprocedimento, origem); }
         }
         /// <summary>
         /// Records the outcome of one confirmation. Each branch first deletes the queued rows for
