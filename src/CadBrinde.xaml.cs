@@ -59,9 +59,10 @@ namespace SysaVan
                 }
                 catch
                 {
-                    // Text that does not parse becomes 0, which passes the non-negative check
-                    // below and is saved as zero.
+                    // Text that does not parse is rejected with a warning and nothing is saved.
                     quantidadeentregue = 0;
+                    await DisplayAlert("Atenção", "Quantidade Inválida!", "OK");
+                    return;
                 }
                 if (quantidadeentregue >= 0)
                 {
@@ -96,6 +97,8 @@ namespace SysaVan
                 catch
                 {
                     quantidadebrinde = 0;
+                    await DisplayAlert("Atenção", "Quantidade Inválida!", "OK");
+                    return;
                 }
                 if (quantidadebrinde >= 0)
                 {
