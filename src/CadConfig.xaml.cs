@@ -203,6 +203,8 @@ namespace SysaVan
             }
             else
             {
+                try
+                {
                 if (CadastroVazio == "SIM")
                 {
                     con.AbrirConSqLite();
@@ -340,6 +342,11 @@ namespace SysaVan
                 // This is reached only after the Insert or Update returns, so the page closes only
                 // once a save has been attempted without a conversion exception.
                 await Navigation.PopAsync();
+                }
+                catch (FormatException)
+                {
+                    await DisplayAlert("Atenção!", "Valor inválido em campo numérico ou de data", "OK");
+                }
             }
             
         }
