@@ -91,7 +91,7 @@ namespace SysaVan
 
             // An "Outros" expense needs a typed description of at least three characters, because
             // that text becomes the stored description.
-            if(RadiButonOutros.IsChecked   == true && EditDescricaoOutros.Text.Length < 3)
+            if(RadiButonOutros.IsChecked   == true && (EditDescricaoOutros.Text ?? "").Length < 3)
             {
                 vsn = "NAO";
             }
