@@ -197,7 +197,18 @@ namespace SysaVan
             // The endpoint returns the items of every kit for this seller. Only those matching
             // CodDoKit are kept below.
             string link = DominioPadrao + "/gerajsonitenskitpersonanovo.php?id=" + IdVendedor;
-            var content = await _client.GetStringAsync(link);
+            string content;
+            try
+            {
+                content = await _client.GetStringAsync(link);
+            }
+            catch (Exception)
+            {
+                gif_aguarde.IsRunning = false;
+                btreimportarkit.IsEnabled = true;
+                await this.DisplayAlert("Atenção!!!", "Falha Ao Importar Itens Kit Personalizado Novo", "OK");
+                return;
+            }
             // The server sends the literal text "null" when it has no data. That case shows the
             // failure alert instead of clearing the kit.
             if (content != "null")
@@ -220,7 +231,7 @@ namespace SysaVan
                         // The loop keeps the price of the last row. The query is ordered by
                         // id_carga_firebird, so the price comes from the highest carga id among
                         // DIGITADO cargas.
-                        var ittport = con.consqlite.Query<Conexao.itens_carga>("select * from itens_carga as i inner join carga as c where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird", data.IdProduto, data.IdGrade).ToList();
+                        var ittport = con.consqlite.Query<Conexao.itens_carga>("select i.* from itens_carga as i inner join carga as c on c.Id_firebird = i.id_carga_firebird where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird", data.IdProduto, data.IdGrade).ToList();
                         foreach (var iitt in ittport)
                         {
                             tempcarga = "SIM";
@@ -371,10 +382,13 @@ namespace SysaVan
                 con.AbrirConSqLite();
                 con.consqlite.CreateTable<Conexao.kit_personalizados>();
                 // Naming the kit replaces 'VAZIO', so the next new kit no longer deletes it.
-                var dadosdokit = con.consqlite.Get<Conexao.kit_personalizados>(idkitsqlite);
-                dadosdokit.identificacao_kit = resultadonomekit;
-                dadosdokit.utilizacao_unica = UtilizacaoUnica;
-                con.consqlite.Update(dadosdokit);
+                var dadosdokit = idkitsqlite != null ? con.consqlite.Find<Conexao.kit_personalizados>(idkitsqlite) : null;
+                if (dadosdokit != null)
+                {
+                    dadosdokit.identificacao_kit = resultadonomekit;
+                    dadosdokit.utilizacao_unica = UtilizacaoUnica;
+                    con.consqlite.Update(dadosdokit);
+                }
                 con.AtivaTempoOcioso();
                 await Navigation.PushAsync(new MainPage());
             }
@@ -389,13 +403,15 @@ namespace SysaVan
         {            
             // Only the first six characters of the code are used, and they are parsed as an int to
             // drop leading zeros. Example: "0012345678" becomes "001234", then 1234, then "1234".
-            // Non-digits in those six characters throw FormatException. Codes shorter than six
-            // characters are searched as typed.
-            if (EditPesquisaproduto.Text.Length >= 6)
+            // With non-digits in those six characters, they are searched as typed. Codes shorter
+            // than six characters are searched as typed.
+            if (EditPesquisaproduto.Text != null && EditPesquisaproduto.Text.Length >= 6)
             {
                 EditPesquisaproduto.Text = EditPesquisaproduto.Text.Substring(0, 6);
-                int convertcod = Convert.ToInt32(EditPesquisaproduto.Text);
-                EditPesquisaproduto.Text = convertcod.ToString();
+                if (int.TryParse(EditPesquisaproduto.Text, out int convertcod))
+                {
+                    EditPesquisaproduto.Text = convertcod.ToString();
+                }
             }
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.gradeproduto>();
@@ -411,8 +427,8 @@ namespace SysaVan
                 {
                     string resultado = await DisplayPromptAsync(produto.descricao, "Favor Informar a Quantidade", "OK", "Cancel", null, -1, null, "");
                     // Cancel skips the product. The text entered is parsed with the current
-                    // culture, and text that is not a number throws.
-                    if (resultado != null)
+                    // culture, and text that is not a number also skips the product.
+                    if (resultado != null && double.TryParse(resultado, out _))
                     {
                         double valoritemprecarregado = 0;
                         con.AbrirConSqLite();
