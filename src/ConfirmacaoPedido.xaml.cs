@@ -979,14 +979,14 @@ Environment.NewLine +
         }
 
         /// <summary>
-        /// MainPage is put below this page and another is then pushed on top, so the stack is left
-        /// with two MainPage instances around this page.
+        /// MainPage is put below this page and this page is then popped, so MainPage takes its
+        /// place on the stack.
         /// </summary>
         private async void voltarconfirmacao(object sender, EventArgs args)
         {
             Navigation.InsertPageBefore(new MainPage(), this);
             con.AtivaTempoOcioso();
-            await Navigation.PushAsync(new MainPage());
+            await Navigation.PopAsync();
         }
 
         /// <summary>
@@ -1062,10 +1062,12 @@ Environment.NewLine +
                   if (idproduto.Length >= 6)
                   {
                     idproduto = idproduto.Substring(0, 6);
-                    // A scan whose first six characters are not all digits makes Convert.ToInt32
-                    // throw here.
-                    int idprodutoint = Convert.ToInt32(idproduto);
-                    idproduto = idprodutoint.ToString();
+                    // A scan whose first six characters are not all digits keeps those six
+                    // characters as they are.
+                    if (int.TryParse(idproduto, out int idprodutoint))
+                    {
+                        idproduto = idprodutoint.ToString();
+                    }
                 }
 
                 string paraarodygrid = "NAO";
