@@ -38,7 +38,7 @@ namespace SysaVan
            GradeConsulta Infograde = e.Item as GradeConsulta;
            var resultadoquantidade = await DisplayPromptAsync(nomeprod,"Favor Informar a Quantidade");
             idgradeselect = Infograde.idgrade;
-            if (resultadoquantidade != null)
+            if (resultadoquantidade != null && double.TryParse(resultadoquantidade, out _))
             {
                 // The client name "KITPERSONALIZADO" switches the screen into kit mode. The two
                 // branches never both run, because nomecli does not change between the checks.
@@ -120,8 +120,6 @@ namespace SysaVan
 
 
 
-                    //Convertendo a Informação do Valor
-                    string valorconvertido = valorprod.ToString().Replace(".", ",");
                     string quantidade = resultadoquantidade;
                     //abrindo conexao com o banco de dados
                     con.AbrirConSqLite();
@@ -135,7 +133,7 @@ namespace SysaVan
                     itenskit.Id_produto = Convert.ToInt32(idprodselecionado);
                     itenskit.quant_por_kit = Convert.ToDouble(quantidade);
                     itenskit.Id_grade = Convert.ToInt32(idgradeselect);
-                    itenskit.valor_unit = Convert.ToDouble(valorconvertido);
+                    itenskit.valor_unit = valorprod;
                     itenskit.Id_kit = Convert.ToInt32(idkitsqlite);
                     itenskit.descricaoproduto = descricaoitemparakit;
                     itenskit.codbarras = codbarrasparakit;
