@@ -76,11 +76,13 @@ namespace SysaVan
         }
 
         /// <summary>
-        /// async void: an exception from the download or a conversion is not caught here, and the
-        /// spinner keeps running.
+        /// async void: an exception from the download or a conversion is caught here and shown as
+        /// an import failure, which stops the spinner.
         /// </summary>
         private async void importaritenskitNovos(string CodDoKit, string Identificacao, int IdCarga)
         {
+            try
+            {
             int TotalItens = 0;
             string url = DominioPadrao + "/gerajsonitensporkitpersonal.php?id=" + IdVendedor + "&idkit=" + CodDoKit;
             string resposta = await _client.GetStringAsync(url);
@@ -145,6 +147,11 @@ namespace SysaVan
             {
                 await MostraFalhaImportacao();
             }
+            }
+            catch (Exception)
+            {
+                await MostraFalhaImportacao();
+            }
         }
 
         /// <summary>
@@ -166,11 +173,10 @@ namespace SysaVan
             classeconexao.AbrirConSqLite();
             classeconexao.consqlite.CreateTable<Conexao.itens_carga>();
             // Only the last matching row's valor_unit survives the loop, so with rows ordered by
-            // id_carga_firebird the price comes from the highest load id. The join has no ON
-            // clause, so any one open DIGITADO load lets every itens_carga row for this product
-            // and size match.
+            // id_carga_firebird the price comes from the highest load id. Only itens_carga rows
+            // that belong to an open DIGITADO load match.
             foreach (var itemCarga in classeconexao.consqlite.Query<Conexao.itens_carga>(
-                "select * from itens_carga as i inner join carga as c where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird",
+                "select i.* from itens_carga as i inner join carga as c on c.Id_firebird = i.id_carga_firebird where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird",
                 item.IdProduto, item.IdGrade).ToList())
             {
                 encontrado = true;
@@ -203,9 +209,8 @@ namespace SysaVan
                 var produto = new Conexao.produto();
                 produto.idprodutofirebird = item.IdProduto;
                 produto.descricao = item.descricaoprod;
-                // The price is turned into text with '.' replaced by ',' and parsed with the
-                // current culture, so the result depends on the device's decimal separator.
-                produto.preco = Convert.ToDouble(item.preco.ToString().Replace(".", ","));
+                // The price is stored as received.
+                produto.preco = item.preco;
                 produto.unidade = "UN";
                 produto.refproduto = item.IdProduto.ToString();
                 classeconexao.consqlite.Insert(produto);
