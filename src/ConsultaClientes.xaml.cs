@@ -99,8 +99,7 @@ namespace SysaVan
         private async Task GetCurrentLocation()
         {
             // Any failure, including the 10 s timeout or a denied permission, is swallowed. Lat
-            // and Lot then keep their previous values, which start at 0 and may come from an
-            // earlier tap.
+            // and Lot then stay at 0, and the caller keeps the stored coordinates.
             try
             {
                 GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10));
@@ -121,7 +120,13 @@ namespace SysaVan
         {
             try
             {
+                Lat = 0;
+                Lot = 0;
                 await GetCurrentLocation();
+                if (Lat == 0 && Lot == 0)
+                {
+                    return;
+                }
                 // The comma is swapped for a dot so coordinates are stored with a dot separator
                 // even under cultures that format decimals with a comma, e.g. -23,55 becomes
                 // -23.55.
