@@ -146,10 +146,8 @@ namespace SysaVan
                 foreach (var contaritenscarga in ResultadoConsulta)
                 {
                     a = "SIM";
-                    // The value is turned into text, any dot becomes a comma, and it is parsed
-                    // back, so the result depends on the device culture using a comma as decimal
-                    // separator.
-                    buscaprecosql = Convert.ToDouble(contaritenscarga.valor_unit.ToString().Replace(".", ","));
+                    // The stored value is taken as it is, independent of the device culture.
+                    buscaprecosql = contaritenscarga.valor_unit;
                 }
                 // caso não ache pesquisa na agenda produto
                 if (a == "NAO")
@@ -159,7 +157,7 @@ namespace SysaVan
                     foreach (var contaritensprod in resposta)
                     {
                         a = "SIM";
-                        buscaprecosql = Convert.ToDouble(contaritensprod.preco.ToString().Replace(".", ","));
+                        buscaprecosql = contaritensprod.preco;
                     }
                 }
 
@@ -313,9 +311,8 @@ namespace SysaVan
 
 
 
-                // The price and quantity go through a string round trip with a dot-to-comma swap
-                // before being parsed again, which relies on a comma decimal culture.
-                var valornovo = valor.ToString().Replace(".", ",");
+                // The quantity goes through a string round trip before being parsed again; the
+                // price is taken as it is.
                 var varquant = QuantParaLancar.ToString();
                 consqlite.CreateTable<itens_kit_personalizado>();
                 itens_kit_personalizado itens_kit_personalizado = new itens_kit_personalizado();
@@ -325,7 +322,7 @@ namespace SysaVan
                 itens_kit_personalizado.Id_produto = Convert.ToInt32(idprodutoselecionado);
                 itens_kit_personalizado.quant_por_kit = Convert.ToDouble(varquant);
                 itens_kit_personalizado.Id_grade = Convert.ToInt32(idgradeselecionada);
-                itens_kit_personalizado.valor_unit = Convert.ToDouble(valornovo);
+                itens_kit_personalizado.valor_unit = valor;
                 itens_kit_personalizado.Id_kit = Convert.ToInt32(idkitsqlite);
                 itens_kit_personalizado.descricaoproduto = descricaoitemparakit;
                 itens_kit_personalizado.codbarras = codbarrasparakit;
@@ -452,8 +449,8 @@ namespace SysaVan
                     {
                         consqlite.CreateTable<gradeproduto>();
                         List<gradeproduto> resultadoconsultagrade = consqlite.Query<gradeproduto>("select idgradefirebird from gradeproduto where idprodutofirebird = ?", idprodutoselecionado);
-                        // With several grades the loop would push the grade screen once per grade,
-                        // so each extra grade opens another page and pops another popup.
+                        // With several grades the grade screen is pushed once and the loop stops,
+                        // so only one page opens and one popup is popped.
                         foreach (var itemconsultagrade in resultadoconsultagrade)
                         {
                             int quantgrades = 0;
@@ -486,6 +483,7 @@ namespace SysaVan
                                 gif_aguarde.IsRunning = false;
                                 gif_aguarde.IsVisible = false;
                                 await PopupNavigation.Instance.PopAsync(true);
+                                break;
                             }
 
 
