@@ -413,10 +413,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                     aspas + escapatexto(x.recebido) + aspas + "," +
                     aspas + IdExportacao + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -465,10 +466,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                     aspas + IdExportacao + aspas + "," +
                     aspas + escapatexto(x.origem) + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -503,10 +505,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                     aspas + IdExportacao + aspas + "," +
                     aspas + escapatexto(x.origem) + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -536,10 +539,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                     aspas + IdExportacao + aspas + "," +
                     aspas + escapatexto(x.origem) + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -582,10 +586,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                 aspas + IdExportacao + aspas + "," +
                 aspas + escapatexto(x.destino) + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -732,10 +737,11 @@ NOVO_REMARCADO, QUANT_BRINDE, ID_EXPORTACAO, ID_ITEM_FIREBIRD)
                     aspas + IdExportacao + aspas + "," +
                     aspas + ITENSPEDIDOFIREBIRD + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -883,10 +889,11 @@ TOTAL_BRINDE, TOTAL_DEPOSITO, ID_CLIENTE_SQLITE)
                     aspas + x.idcliente.ToString() + aspas+ "," +
                     aspas + data_retorno + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
 
@@ -1022,10 +1029,11 @@ TOTAL_BRINDE, TOTAL_DEPOSITO, ID_CLIENTE_SQLITE)
                 aspas + escapatexto(x.Telefone) + aspas + "," +
                 aspas + escapatexto(x.celular) + aspas + ")";
 
-                var tmp1 = new FbConnection(con.caminhobancofb);
-                tmp1.Open();
-                var cmd1 = new FbCommand(textosql, tmp1);
-                cmd1.ExecuteNonQuery();
+                using (var tmp1 = new FbConnection(con.caminhobancofb)) {
+                    tmp1.Open();
+                    var cmd1 = new FbCommand(textosql, tmp1);
+                    cmd1.ExecuteNonQuery();
+                }
             }
         }
     }
