@@ -366,13 +366,13 @@ namespace SysaVan
             {
                
                 // Only the first six characters of a scan of six or more characters are kept, and
-                // they are parsed as an integer to drop leading zeros; a non-numeric prefix makes
-                // Convert.ToInt32 throw, and shorter input is matched as typed.
+                // they are parsed as an integer to drop leading zeros; a non-numeric prefix is
+                // matched as those six characters, and shorter input is matched as typed.
                 if (valordaentry.Length >= 6)
                 {
                     valordaentry = valordaentry.Substring(0, 6);
-                    int testatipocodigobarras = Convert.ToInt32(valordaentry);
-                    valordaentry = testatipocodigobarras.ToString();
+                    if (int.TryParse(valordaentry, out int testatipocodigobarras))
+                        valordaentry = testatipocodigobarras.ToString();
                 } //converte em inteiro
 
                 String achei = "NAO";
