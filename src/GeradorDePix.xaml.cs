@@ -100,6 +100,8 @@ namespace SysaVan
             var url2 = DominioPixPadrao + "/create.php?vl=" + vldocontasapagar + "&ch=" + chavepix;
             labelurl.Text = url2;
 
+            try
+            {
             var content2 = await _client.GetStringAsync(url2);
             
             if (content2 != "null")
@@ -126,6 +128,13 @@ namespace SysaVan
             else
             {
                 await DisplayAlert("Atenção!!!", "Falha Ao Gerar Pix", "OK");
+                gif_aguarde.IsVisible = false;
+                gif_aguarde.IsRunning = false;
+            }
+            }
+            catch
+            {
+                await DisplayAlert("Atenção!!!", "Erro", "OK");
                 gif_aguarde.IsVisible = false;
                 gif_aguarde.IsRunning = false;
             }
@@ -159,6 +168,8 @@ namespace SysaVan
         {
             
             var url1 = DominioPixPadrao + "/detail.php?tx=" + chavetxidgerada;
+            try
+            {
             var content1 = await _client.GetStringAsync(url1);
 
             if (content1 != "null")
@@ -189,6 +200,11 @@ namespace SysaVan
 
 
             
+            }
+            catch
+            {
+                await DisplayAlert("Atenção!!!", "Erro", "OK");
+            }
         }
         async void finalizaconfirmadopgto()
         {
