@@ -403,9 +403,9 @@ namespace SysaVan
             foreach (var item2 in listaconfig)
             {
                 // The cloud address is replaced only when the stored domain is longer than 5
-                // characters. A null DominioNuvem would throw here, outside the try. With several
+                // characters. A null DominioNuvem keeps the default address. With several
                 // config rows, the last one decides the domain and the seller id.
-                if (item2.DominioNuvem.Length > 5)
+                if (item2.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = item2.DominioNuvem;
                 }
