@@ -194,8 +194,7 @@ namespace SysaVan
         /// <summary>
         /// Looks up the local order by its Firebird id. origem_ao_importar decides which flow
         /// applies, and a difference between it and the current status means the order has already
-        /// moved on locally. With no matching row, the values from the previous tap stay in the
-        /// fields and drive the choice.
+        /// moved on locally. With no matching row, these fields are cleared and nothing is opened.
         /// </summary>
         public async void SelecionaPedido(object sender, ItemTappedEventArgs e)
         {
@@ -203,6 +202,7 @@ namespace SysaVan
             classeconexao.RegistraHistorico("SelecionaPedido tela gerenciadorpedidos id " + Ped.idpedido);
             idpedidoselecionado = Ped.idpedido;
             nomecliente = Ped.DadosPedido;
+            idpedidosqlite = statusatual = statuspedido = idclienteselecionado = null;
             using (SQLiteConnection consqlite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 consqlite.CreateTable<Conexao.pedido>();
@@ -321,9 +321,8 @@ namespace SysaVan
                 var varconfsis = consqlite.Query<Conexao.config_sistema>("select * from config_sistema");
                 foreach (var produto in varconfsis.ToList())
                 {
-                    // DominioNuvem.Length throws when the column is null, before the try, so the
-                    // deletion is not attempted at all.
-                    if (produto.DominioNuvem.Length > 5)
+                    // A null DominioNuvem keeps the default domain.
+                    if (produto.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = produto.DominioNuvem;
                     }
@@ -354,7 +353,7 @@ namespace SysaVan
         /// </summary>
         async void confirmastatusrecebimentodeletado(string recebmult)
         {
-            statusrecebdeletado = "NAO";
+            string recebdeletado = "NAO";
             using (SQLite.SQLiteConnection consqlite = new SQLite.SQLiteConnection(classeconexao.bancosqlite))
             {
                 try
@@ -383,7 +382,7 @@ namespace SysaVan
                         {
                             if (Pedido.Status == "DELETADO")
                             {
-                                statusrecebdeletado = "SIM";
+                                recebdeletado = "SIM";
                             }
                         }
                     }
@@ -391,7 +390,7 @@ namespace SysaVan
                 catch { }
                 // This runs outside the try, so a failed request or an unparseable reply still
                 // queues the deletion for a later retry.
-                if (statusrecebdeletado != "SIM")
+                if (recebdeletado != "SIM")
                 {
                     using (SQLiteConnection consqlite1 = new SQLiteConnection(classeconexao.bancosqlite))
                     {
@@ -433,7 +432,7 @@ namespace SysaVan
                 var varconfsis = consqlite.Query<Conexao.config_sistema>("select * from config_sistema");
                 foreach (var produto in varconfsis.ToList())
                 {
-                    if (produto.DominioNuvem.Length > 5)
+                    if (produto.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = produto.DominioNuvem;
                     }
