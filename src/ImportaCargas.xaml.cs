@@ -97,6 +97,7 @@ namespace SysaVan
                     con.consqlite.Update(insert);
                 }
             }
+            con1.Close();
             // The seller and route go in as parameters. The status literal is built with quote
             // characters.
             string cnn2 = "select ID_CARGA, ID_PRACA, ID_VENDEDOR from SAC_CARGA where ID_VENDEDOR = @idvendedor AND STATUS = " + aspas + "CONFIRMADO" + aspas + " AND ID_PRACA = @idpraca";
@@ -116,6 +117,7 @@ namespace SysaVan
                     codcargacobranca = result2[0].ToString();
                 }
             }
+            con2.Close();
             string cnn3 = "select ID_CARGA, ID_PRACA, ID_VENDEDOR from SAC_CARGA where ID_VENDEDOR = @idvendedor AND STATUS = " + aspas + "DIGITADO" + aspas + " AND ID_PRACA = @idpraca";
             FbConnection con3 = new FbConnection(con.caminhobancofb);
             con3.Open();
@@ -132,6 +134,7 @@ namespace SysaVan
                     codcarganova = result3[0].ToString();
                 }
             }
+            con3.Close();
             // The confirmed load drives clients, products, sizes, route, colours, orders and
             // receivables. The typed load adds only load items and kits. If neither query found a
             // row, both IDs are still "0".
@@ -209,6 +212,7 @@ namespace SysaVan
                     con.consqlite.Insert(addcliente);
                 }
             }
+            con1.Close();
         }
         private void importarproduto(string idcarganova, string idcargacobranca)
         {
@@ -256,8 +260,10 @@ namespace SysaVan
                             con.consqlite.Insert(addproduto);
                         }
                     }
+                    con2.Close();
                 }
             }
+            con1.Close();
         }
         private void importargrade(string idcarganova, string idcargacobranca)
         {
@@ -302,8 +308,10 @@ namespace SysaVan
                             con.consqlite.Insert(addgrade);
                         }
                     }
+                    con2.Close();
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Imports the confirmed load with its related data first, then the typed load with its
@@ -351,6 +359,7 @@ namespace SysaVan
                     importarpepinos(result[1].ToString());
                 }
             }
+            con1.Close();
             string cnn2 = "select ID_CARGA, ID_PRACA from SAC_CARGA where ID_CARGA = @idcarga";
             FbConnection con2 = new FbConnection(con.caminhobancofb);
             con2.Open();
@@ -380,6 +389,7 @@ namespace SysaVan
                     catch { }
                 }
             }
+            con2.Close();
         }
         private void importarconfigcomissao()
         {
@@ -444,6 +454,7 @@ namespace SysaVan
                     con.consqlite.Insert(addconfcom);
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Imports open receivables for the route and, for each one, its originating order and that
@@ -480,6 +491,7 @@ namespace SysaVan
                     ImportarPedidoPepino(result[3].ToString());
                 }
             }
+            con1.Close();
         }
         private void ImportarPedidoPepino(string idpedidopepino)
         {
@@ -496,9 +508,10 @@ namespace SysaVan
                 {
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.clientes>();
-                    // The local client Id is kept in a field, not a local variable. If the client
-                    // is missing from SQLite, the Id from the previous order is reused. If none
-                    // was ever set, Convert.ToInt32 of a null string gives 0.
+                    // The local client Id is kept in a field, not a local variable. It is cleared
+                    // first, so if the client is missing from SQLite, Convert.ToInt32 of a null
+                    // string gives 0.
+                    idclientenosqlite = null;
                     var listaclientes = con.consqlite.Query<Conexao.clientes>("select * from clientes where idclientefirebird = ?", result[2].ToString()).ToList();
                     foreach (var i in listaclientes)
                     {
@@ -552,6 +565,7 @@ namespace SysaVan
                     importaritenspedidos(result[0].ToString());
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Copies the items of the typed load. Their unit prices are later reused by custom kit
@@ -584,6 +598,7 @@ namespace SysaVan
                     con.consqlite.Insert(additenscarga);
                 }
             }
+            con1.Close();
         }
         private void importarkitspersonalizados(string idcarga)
         {
@@ -623,6 +638,7 @@ namespace SysaVan
                     importaritenskitpersonalizado(result[0].ToString());
                 }
             }
+            con1.Close();
         }
         private void importakitpradao(string codcarga)
         {
@@ -653,8 +669,8 @@ namespace SysaVan
                 while (result.Read())
                 {
                     // Only load items with a positive QUANT_POR_KIT go into the default kit. A
-                    // null value throws here, and the caller swallows that.
-                    if (Convert.ToDouble(result[4]) > 0)
+                    // null value is skipped like zero.
+                    if (result[4] != DBNull.Value && Convert.ToDouble(result[4]) > 0)
                     {
                         con.AbrirConSqLite();
                         con.consqlite.CreateTable<Conexao.itens_kit_personalizado>();
@@ -671,6 +687,7 @@ namespace SysaVan
                     }
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Copies the items of one custom kit, pricing each one from the matching load item.
@@ -712,6 +729,7 @@ namespace SysaVan
                     con.consqlite.Insert(additenskit);
                 }
             }
+            con1.Close();
         }
         private void importarcores()
         {
@@ -737,6 +755,7 @@ namespace SysaVan
                     con.consqlite.Insert(addcores);
                 }
             }
+            con1.Close();
         }
         private void importarpraca(string idpraca)
         {
@@ -824,6 +843,7 @@ namespace SysaVan
                     con.consqlite.Insert(addpracafirebird);
                 }
             }
+            con1.Close();
         }
         private void importarpedidos(string idcarga)
         {
@@ -842,6 +862,7 @@ namespace SysaVan
                     con.consqlite.CreateTable<Conexao.clientes>();
                     // Same client lookup as for receivable orders. With several matching rows, the
                     // last one read wins.
+                    idclientenosqlite = null;
                     var listaclientes = con.consqlite.Query<Conexao.clientes>("select * from clientes where idclientefirebird = ?", result[2].ToString()).ToList();
                     foreach (var i in listaclientes)
                     {
@@ -895,6 +916,7 @@ namespace SysaVan
                     importaritenspedidos(result[0].ToString());
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Copies the items of one order. Conferred and sold quantities fall back to the ordered
@@ -999,6 +1021,7 @@ namespace SysaVan
                     con.consqlite.Insert(additensped);
                 }
             }
+            con1.Close();
         }
         /// <summary>
         /// Empties every local table that the import refills, plus the payment and sync tables,
