@@ -367,6 +367,7 @@ namespace SysaVan
         string idpedidonosqlite;
         string codbarras;
         string descprod;
+        int kitsPendentes;
         int TPedido;
         int TItensPed;
         int TCLientes;
@@ -519,10 +520,13 @@ namespace SysaVan
             foreach (var settings in f.ToList())
             {
                 IdVendedorResumo = settings.id_vendedor.ToString();
-                DominioResumo = settings.DominioNuvem;
+                if (settings.DominioNuvem.Length > 5)
+                {
+                    DominioResumo = settings.DominioNuvem;
+                }
             }
-            // Domain and seller are read again here without the length check used later, so the
-            // lookup uses DominioNuvem exactly as stored.
+            // Domain and seller are read again here with the same length check used later, so a
+            // short stored domain keeps the default.
             string uricarga = DominioResumo + "/gerajsonsqliteresumoviagem.php?id=" + IdVendedorResumo;
             var resultcarga = await _client.GetStringAsync(uricarga);
             if (resultcarga != "null")
@@ -1140,12 +1144,12 @@ namespace SysaVan
                     n1.idvendedor = Convert.ToInt32(IdVendedor);
                     n1.status = "CONFIRMADO";
                     n1.origem_ao_importar = "DIGITADO";
-                    // TotalVenda and TotalBrinde are parsed without the dot-to-comma swap used
+                    // TotalVenda and TotalBrinde are parsed with the dot-to-comma swap used
                     // elsewhere in this class.
-                    n1.totalvenda = Convert.ToDouble(itenspedido.TotalVenda);
+                    n1.totalvenda = Convert.ToDouble(itenspedido.TotalVenda.Replace(".", ","));
                     n1.totaldevolucao = 0;
                     n1.totalpepino = 0;
-                    n1.totalbrinde = Convert.ToDouble(itenspedido.TotalBrinde);
+                    n1.totalbrinde = Convert.ToDouble(itenspedido.TotalBrinde.Replace(".", ","));
                     n1.data_retorno = Convert.ToDateTime(itenspedido.DataRetorno);
                     n1.nuvematualizada = "SIM";
                     con.consqlite.Insert(n1);
@@ -1554,6 +1558,7 @@ namespace SysaVan
 
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.clientes>();
+                    idclientenosqlite = "0";
                     var p = con.consqlite.Query<Conexao.clientes>("select * from clientes where idclientefirebird = ?", pedido.IdCliente);
                     foreach (var settingscliente in p.ToList())
                     {
@@ -1921,7 +1926,7 @@ namespace SysaVan
                         string Achouproduto = "NAO";
                         con.AbrirConSqLite();
                         con.consqlite.CreateTable<Conexao.itens_carga>();
-                        var c = con.consqlite.Query<Conexao.itens_carga>("select * from itens_carga as i inner join carga as c where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird", itenskit.IdProduto, itenskit.IdGrade);
+                        var c = con.consqlite.Query<Conexao.itens_carga>("select i.* from itens_carga as i inner join carga as c on c.Id_firebird = i.id_carga_firebird where i.Id_produto = ? and i.Id_grade = ? and c.Status = 'DIGITADO' order by i.id_carga_firebird", itenskit.IdProduto, itenskit.IdGrade);
                         foreach (var settingsc in c.ToList())
                         {
                             Achouproduto = "SIM";
@@ -2051,6 +2056,16 @@ namespace SysaVan
             {
                 await DisplayAlert("Atenção!!!", "Falha Ao Importar Itens Kit Personalizado Novo", "OK");
             }
+            FinalizaKitPendente();
+        }
+
+        private void FinalizaKitPendente()
+        {
+            kitsPendentes--;
+            if (kitsPendentes == 0)
+            {
+                FechaTelaImportarKitNovo();
+            }
         }
         /// <summary>
         /// Adds only kits whose Id_kit_firebird is not on the device yet, and then fetches the
@@ -2067,6 +2082,7 @@ namespace SysaVan
             if (resultitenskit != "null")
             {
                 var dadosjsonitenskit = JsonConvert.DeserializeObject<List<KitPersonalizadoJsonNovo>>(resultitenskit);
+                kitsPendentes = 1;
 
                 foreach (var kit in dadosjsonitenskit)
                 {
@@ -2108,12 +2124,13 @@ namespace SysaVan
                             n1.Id_cliente = 0;
                         }
                         con.consqlite.Insert(n1);
-                        // This call is not awaited. FechaTelaImportarKitNovo can run, and end the
-                        // process, before the item downloads have finished.
+                        // This call is not awaited. The pending counter keeps FechaTelaImportarKitNovo
+                        // from ending the process before the item downloads have finished.
+                        kitsPendentes++;
                         confirmaratualizaritenskitpersonalizadonovo(kit.IdKit);}
                     
                 }
-                FechaTelaImportarKitNovo();
+                FinalizaKitPendente();
                 
                 
                
