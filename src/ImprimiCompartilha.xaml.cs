@@ -1281,9 +1281,6 @@ namespace SysaVan
             // below.
             var tota = tableitenspedido.Sum(a => a.quantconferida);
 
-            //imprimindo teste
-            impriminovo(TextoTesteImprimir01);
-
 
             if (checkboximprimir.IsChecked == true)
             {
@@ -1347,17 +1344,10 @@ namespace SysaVan
                 textodocomprovanteprodcompartilhado = textodocomprovanteprodcompartilhado + System.Environment.NewLine + descricaoproduto + " / " + quantidadeconferidaimprimir + " / " + itenspedido.valorunit.ToString("C");
                 textodocomprovanteproduto = "\n" + descricaoproduto + " / " + quantidadeconferidaimprimir + " / " + itenspedido.valorunit.ToString("C") + "\n";
 
-                // The item line sent to the printer is replaced here. The shared copy above keeps
-                // the formatted line.
-                textodocomprovanteproduto = "20 CALCINHA R$ 10,20\n";
                 if (checkboximprimir.IsChecked == true)
                 {
                     impriminovo(textodocomprovanteproduto);
                 }
-
-
-                //imprimindo teste
-                impriminovo(TextoTesteImprimiProd);
 
             }
 
@@ -1366,7 +1356,7 @@ namespace SysaVan
             textodocomprovantefim = textodocomprovantefim + System.Environment.NewLine + "T. Quant.: " + tota.ToString() + " / T. Itens : " + totalitensvendidos.ToString();
             textodocomprovantefim = textodocomprovantefim + System.Environment.NewLine + "Total Pedido : " + valortotalpage.ToString("C") + System.Environment.NewLine;
             textodocomprovantefim = textodocomprovantefim + System.Environment.NewLine + "\u001B!0" + "RETORNO"
-             + System.Environment.NewLine + dataretornoimpressao.Substring(0, 10)
+             + System.Environment.NewLine + (dataretornoimpressao ?? "").PadRight(10).Substring(0, 10)
             + System.Environment.NewLine + "\u001B!\0*** Valor De Pepino ***" + System.Environment.NewLine + valortotalpepinosataulizado.ToString("C") + System.Environment.NewLine;
 
 
@@ -1400,7 +1390,7 @@ namespace SysaVan
                  + System.Environment.NewLine + " "
                  + System.Environment.NewLine + "T. Quant.: " + tota.ToString() + " / T. Itens : " + totalitensvendidos.ToString()
                  + System.Environment.NewLine + "Total Pedido : " + valortotalpage.ToString("C")
-                 + System.Environment.NewLine + "Data Retorno : " + dataretornoimpressao.Substring(0, 10) + " " + System.Environment.NewLine
+                 + System.Environment.NewLine + "Data Retorno : " + (dataretornoimpressao ?? "").PadRight(10).Substring(0, 10) + " " + System.Environment.NewLine
                   + System.Environment.NewLine + "*** Valor De Pepino ***" + System.Environment.NewLine + valortotalpepinosataulizado.ToString("C") + System.Environment.NewLine;
 
                 textodocomprovantefim = textodocomprovantefim + " "
@@ -1422,8 +1412,6 @@ namespace SysaVan
             {
                 impriminovo(textodocomprovantefim);
             }
-            // imprimindo teste
-            impriminovo(TextoTesteImprimir02);
 
 
 
