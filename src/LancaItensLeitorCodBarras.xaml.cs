@@ -56,8 +56,8 @@ namespace SysaVan
 
 
         /// <summary>
-        /// Applies staged scans to the local order items, then moves on to order closing. Pressing
-        /// it twice applies the same entries twice, since the staging rows remain.
+        /// Applies staged scans to the local order items, then moves on to order closing. The
+        /// applied staging rows of this order are removed, so pressing it again applies nothing twice.
         /// </summary>
         private async void AtualizarDadosFechamento(Object sender, EventArgs args)
         {
@@ -65,8 +65,7 @@ namespace SysaVan
             con.AbrirConSqLite();
             con.consqlite.CreateTable<Conexao.itenslancadosleitorcodbarras>();
 
-            // Staged entries are read but never deleted here; they are only cleared when this page
-            // is next constructed.
+            // Staged entries are read here and deleted once all of them have been applied.
             foreach (var p in con.consqlite.Query<Conexao.itenslancadosleitorcodbarras>("select * from itenslancadosleitorcodbarras where idpedido = ?", codpedidoselecionado).ToList())
             {
                 con.AbrirConSqLite();
@@ -93,6 +92,10 @@ namespace SysaVan
                     con.consqlite.Update(RegistroASerAtualizado);
                 }
             }
+
+            con.AbrirConSqLite();
+            con.consqlite.Query<Conexao.itenslancadosleitorcodbarras>("delete from itenslancadosleitorcodbarras where idpedido = ?", codpedidoselecionado);
+            BindingContext = new ViewModel.ItensLancadosLeitorCodBarrasViewModel(codpedidoselecionado);
 
             await Navigation.PushAsync(new FechamentoPedido(codpedidoselecionado, nomecliente));
         }
@@ -206,11 +209,13 @@ namespace SysaVan
             // External reader codes of six or more characters are cut to their first six digits
             // and leading zeros dropped, e.g. "0012345678" becomes "001234" then "1234", before
             // matching gradeproduto.codbarras. Shorter codes are matched as typed. A non-numeric
-            // prefix makes Convert.ToInt32 throw.
+            // prefix is matched as the cut six characters.
             if (codigobarras.Length >=6)
             {
                 codigobarras = codigobarras.Substring(0, 6);
-                codigobarras = Convert.ToInt32(codigobarras).ToString();
+                int codigonumerico;
+                if (int.TryParse(codigobarras, out codigonumerico))
+                    codigobarras = codigonumerico.ToString();
             }
 
 
