@@ -57,9 +57,12 @@ namespace SysaVan.Models
             // gives "Teste7" here and "7Teste" in the row.
             NomeCarro = "Teste" + id;
             con.AbrirConSqLite();
-            var m1 = con.consqlite.Get<Conexao.clientes>(CarroId);
-            m1.nome = id + "Teste";
-            con.consqlite.Update(m1);
+            var m1 = con.consqlite.Find<Conexao.clientes>(CarroId);
+            if (m1 != null)
+            {
+                m1.nome = id + "Teste";
+                con.consqlite.Update(m1);
+            }
         }
     }
 }
