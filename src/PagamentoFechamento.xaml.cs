@@ -522,9 +522,9 @@ namespace SysaVan
             StatusParaGravar = "FECHADO";
             
             // A tolerance of 0.05 absorbs rounding from double arithmetic. A remainder above it
-            // needs the seller's consent to close with a pepino. When fecharcompepino is "SIM",
-            // this branch is skipped and the decision is left to primeiraparteconfirmarpagamento.
-            if (valordiferenca > 0.05 && fecharcompepino=="NAO")
+            // needs the seller's consent to close with a pepino. When fecharcompepino is "SIM" and
+            // the payment does not exceed the order, primeiraparteconfirmarpagamento refuses it.
+            if (valordiferenca > 0.05 && (fecharcompepino == "NAO" || totalpagamentos > valordopedido))
             {
                 var action = await DisplayAlert("Atenção! Existe um valor restante.", "Deseja fechar o pedido com pepino?", "Sim", "Não");
                 // DisplayAlert returns true for the "Sim" button. Answering "Não" leaves the order
@@ -566,6 +566,7 @@ namespace SysaVan
                             segundaparteconfirmarpagamento();
                             //BAIXA O VALOR RECEBIDO NUM VALE
                             quitarcontasrecebimento(valorrecebidodevale);
+                            btconfirmarpgto.IsEnabled = false;
                             await Navigation.PushAsync(new PerguntaPedidoNovoAutomatico(idclientenosqlite, pedidoselecionado));
                         }
                         else

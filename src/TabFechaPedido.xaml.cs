@@ -317,7 +317,7 @@ namespace SysaVan
             StatusParaGravar = "FECHADO";
             // The 0.05 margin absorbs cent rounding. Example: 100.00 due and 99.97 paid leaves
             // 0.03, which closes as FECHADO without asking.
-            if (valordiferenca > 0.05 && RadiButonSimUtilizarPepino.IsChecked == false)
+            if (valordiferenca > 0.05 && (RadiButonSimUtilizarPepino.IsChecked == false || totalpagamentos > totalliquido))
             {
 
                 // The bool result is compared through its string form, so "Sim" produces "True".

@@ -486,9 +486,10 @@ namespace SysaVan.Tests
             Assert.Contains("Total Restante\nR$ 104,00", Passo("tab 2"));
             Passo("type EditDinheiro 8000");
 
-            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap Confirmar"));
+            Assert.Contains("Deseja fechar o pedido com pepino?", Passo("tap Confirmar"));
+            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("Sim"));
 
-            Assert.Equal(("FECHADO", 80.0), (Pedido501().status, Pedido501().totaldinheiro));
+            Assert.Equal(("PEPINO", 24.0, 80.0), (Pedido501().status, Pedido501().totalpepino, Pedido501().totaldinheiro));
             using (var banco = cel.Banco())
             {
                 var recebimento = banco.Table<Conexao.recebimentomult>().Single();
