@@ -681,9 +681,11 @@ namespace SysaVan
             {
                 
 
+                deletapgtoexistentes();
+
                 // For each kind of payment, existing rows are deleted before the new one is
                 // inserted, so a group keeps at most one row per kind. A kind left at zero keeps
-                // any row already stored.
+                // no stored row.
                 if (valordinheiro > 0)
                 {
                     con.AbrirConSqLite();
