@@ -480,7 +480,7 @@ namespace SysaVan
 
         private async void confirmastatusrecebimentodeletado(string recebmult)
         {
-            statusrecebdeletado = "NAO";
+            var statusrecebdeletado = "NAO";
             using (var consqlite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 try
