@@ -29,6 +29,8 @@ namespace SysaVan
 
         private string statuspedidodeletado;
 
+        private bool telaconfirmacaoaberta;
+
         /// <summary>
         /// codigopedido is the order id sent to the server; idpedsqlite is the local SQLite primary
         /// key used with Get.
@@ -162,6 +164,7 @@ namespace SysaVan
                     //Detalhes Pedidos
                     gif_aguarde.IsVisible = true;
                     gif_aguarde.IsRunning = true;
+                    telaconfirmacaoaberta = true;
                     await Navigation.PushAsync(new TabConfirmaPedido(idpedidoselecionado, nomecliente, "0"));
                 }
 
@@ -252,9 +255,9 @@ namespace SysaVan
             }
 
 
-            // After the check, NOVO orders reopen in TabConfirmaPedido and FECHADO or TRANSFERIDO
-            // in TabFechaPedido.
-            if (tipoocorrencia == "NOVO")
+            // After the check, NOVO orders reopen in TabConfirmaPedido unless already shown, and
+            // FECHADO or TRANSFERIDO in TabFechaPedido.
+            if (tipoocorrencia == "NOVO" && !telaconfirmacaoaberta)
             {
                 await Navigation.PushAsync(new TabConfirmaPedido(idpedidoselecionado, nomecliente, "0"));
             }
