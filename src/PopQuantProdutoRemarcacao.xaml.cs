@@ -134,6 +134,7 @@ namespace SysaVan
                             gif_aguarde.IsRunning = false;
                             gif_aguarde.IsVisible = false;
                             await PopupNavigation.Instance.PopAsync(true);
+                            return;
 
                         } // else para ir pedir para o usuario escolher a grade
 
@@ -189,10 +190,8 @@ namespace SysaVan
                 {
                     encontrouestoque = "SIM";
                     Double restvalorunit = dadoscarga.valor_unit;
-                    // The price goes through text with every "." swapped for "," before it is
-                    // parsed back, so the value read depends on the current culture taking "," as
-                    // the decimal separator.
-                    resultfinal = Convert.ToDouble(restvalorunit.ToString().Replace(".", ","));
+                    // The load price is used as stored, whatever the current culture.
+                    resultfinal = restvalorunit;
                     // The catalogue price is compared only when the product and grade have exactly
                     // one load row, and the larger of the two is kept. For example, a load at 4,50
                     // and a catalogue price of 5,00 gives 5,00. With several load rows, the last
@@ -205,7 +204,7 @@ namespace SysaVan
                         foreach (var dadosproduto in resultadoconsulta)
                         {
                             Double restpreco = dadosproduto.preco;
-                            precoestoque = Convert.ToDouble(restpreco.ToString().Replace(".", ","));
+                            precoestoque = restpreco;
                         }
 
                         if (precoestoque > resultfinal)
@@ -224,7 +223,7 @@ namespace SysaVan
                     {
                         encontrouestoque = "SIM";
                         Double restpreco = dadosproduto.preco;
-                        resultfinal = Convert.ToDouble(restpreco.ToString().Replace(".", ","));
+                        resultfinal = restpreco;
                     }
                 }
 
@@ -368,9 +367,7 @@ namespace SysaVan
                     consqlite4.Dispose();
                 } // using do sqlite4
 
-                // The kit price also goes through text with "." replaced by "," before it is
-                // parsed, following the same culture rule as the order path.
-                var resultfinalparakit = resultfinal.ToString().Replace(".", ",");
+                // The kit price is used as read, the same as on the order path.
                 var resultadoquantidadeparakit = resultadoquantidade;
 
                 consqlite.CreateTable<Conexao.itens_kit_personalizado>();
@@ -382,7 +379,7 @@ namespace SysaVan
                 novoitemkitpersonalizado.Id_produto = Convert.ToInt32(codproduto);
                 novoitemkitpersonalizado.quant_por_kit = Convert.ToDouble(resultadoquantidadeparakit);
                 novoitemkitpersonalizado.Id_grade = Convert.ToInt32(idgradeselecionada);
-                novoitemkitpersonalizado.valor_unit = Convert.ToDouble(resultfinalparakit);
+                novoitemkitpersonalizado.valor_unit = resultfinal;
                 novoitemkitpersonalizado.Id_kit = Convert.ToInt32(idkitsqlite);
                 novoitemkitpersonalizado.descricaoproduto = descricaoitemparakit;
                 novoitemkitpersonalizado.codbarras = codbarrasparakit;
