@@ -299,11 +299,11 @@ namespace SysaVan {
                                     Conexao.itenspedido itemdoPedido = consqlite.Get<Conexao.itenspedido>(iditemselecionado);
                                     itemdoPedido.quantconferida = quantidadedigitada;
                                     itemdoPedido.quantidade = quantidadedigitada;
-                                    // Returned is zeroed and sold set to the full typed amount, so
-                                    // any earlier return on this item is discarded rather than
-                                    // recalculated.
+                                    // Returned is zeroed and sold set to the typed amount less the
+                                    // free quantity, so any earlier return on this item is discarded
+                                    // rather than recalculated.
                                     itemdoPedido.quantdevolvida = 0;
-                                    itemdoPedido.quantvendida = quantidadedigitada;
+                                    itemdoPedido.quantvendida = quantidadedigitada - itemdoPedido.quantbrinde;
                                     consqlite.Update(itemdoPedido);
                                     consqlite.Dispose();
                                 }
