@@ -67,9 +67,11 @@ namespace SysaVan
             string link = DominioPadrao+ "/registravendedoratualizado.php?idvendedor=" + idvendedorconfig;
 
             string content;
+            List<RespostaOperacao> teste = null;
             try
             {
                 content = await _client.GetStringAsync(link);
+                teste = JsonConvert.DeserializeObject<List<RespostaOperacao>>(content);
             }
             catch
             {
@@ -77,9 +79,8 @@ namespace SysaVan
                 content = "null";
             }
 
-            if (content != "null")
+            if (content != "null" && teste != null)
             {
-                List<RespostaOperacao> teste = JsonConvert.DeserializeObject<List<RespostaOperacao>>(content);
 
 
                 // Each element triggers one PopAsync. An empty array leaves this page open.
