@@ -205,15 +205,15 @@ namespace SysaVan
                                     // open plus 320.50 net gives 470.50.
                                     totalcompepino = totalreceber + totalliquidovenda;
 
-                                    // Both branches hide StackDadosPepino. The labels are filled
-                                    // only when there is something owed.
+                                    // StackDadosPepino is shown only when there is something owed,
+                                    // and the labels are filled only then.
                                     if (totalreceber > 0)
                                     {
                                         labeltotalpepino.Text = totalreceber.ToString("C");
 
                                         labeltotalcompepino.Text = (totalcompepino).ToString("C");
 
-                                        StackDadosPepino.IsVisible = false;
+                                        StackDadosPepino.IsVisible = true;
 
                                     }
                                     else
