@@ -400,10 +400,18 @@ namespace SysaVan
         {
             try
             {
+                Lat = 0;
+                Lot = 0;
                 await GetCurrentLocation();
 
+                if (Lat == 0 && Lot == 0)
+                {
+                    return;
+                }
+
                 // The decimal comma is replaced so the coordinates are stored with a dot whatever
-                // the device culture. If no fix arrives within the 10-second timeout, 0 is stored.
+                // the device culture. If no fix arrives within the 10-second timeout, the stored
+                // coordinates are kept.
                 string LatitudeEnd = Lat.ToString().Replace(",", ".");
                 string LongitudeEnd = Lot.ToString().Replace(",", ".");
 
@@ -732,6 +740,7 @@ namespace SysaVan
 
                         //busca valor da carga no item
                         string valorencontrado = "NAO";
+                        valorunitprodcarga = 0;
                         using (SQLite.SQLiteConnection classeconexao12 = new SQLite.SQLiteConnection(classeconexao.bancosqlite))
                         {
                             classeconexao12.CreateTable<Conexao.itens_carga>();
@@ -740,9 +749,8 @@ namespace SysaVan
                             foreach (var cados4 in listadocumentos4.ToList())
                             {
                                 valorencontrado = "SIM";
-                                // valorunitprodcarga is a field and is not reset per item. An item
-                                // with no price anywhere inherits the previous item's price, or 0
-                                // for the first item.
+                                // valorunitprodcarga is a field and is reset per item. An item
+                                // with no price anywhere gets 0.
                                 valorunitprodcarga = cados4.valor_unit;
                             }
                         }
