@@ -14,6 +14,7 @@ namespace SysaVan
     {
         private void comprovante80linhasGrande()
         {
+            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             using (var clientesSQLite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 // CreateTable makes sure the table exists, so the query does not fail on a fresh
@@ -242,6 +243,7 @@ namespace SysaVan
         /// </summary>
         private void comprovante80linhasGrandeVDT()
         {
+            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             using (var clientesSQLite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 clientesSQLite.CreateTable<Conexao.praca>();
