@@ -559,13 +559,17 @@ namespace SysaVan
 
                         string restext = await DisplayPromptAsync("Produto Sem Preço!", "Digite o valor unitário do produto:" + colunapedido.descricaoproduto, "OK", "Cancel", null, -1, null, "");
 
-                        classeconexao.AbrirConSqLite();
+                        double valordigitado;
+                        if (double.TryParse(restext, out valordigitado))
+                        {
+                            classeconexao.AbrirConSqLite();
 
-                        var itenspedido = classeconexao.consqlite.Get<Conexao.itenspedido>(colunapedido.Id);
+                            var itenspedido = classeconexao.consqlite.Get<Conexao.itenspedido>(colunapedido.Id);
 
-                        itenspedido.valorunit = Convert.ToDouble(restext);
+                            itenspedido.valorunit = valordigitado;
 
-                        classeconexao.consqlite.Update(itenspedido);
+                            classeconexao.consqlite.Update(itenspedido);
+                        }
                     }
                 }
 
