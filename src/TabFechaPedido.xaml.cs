@@ -453,7 +453,12 @@ namespace SysaVan
             try
             {
 
-                phsx = Convert.ToDouble(await DisplayPromptAsync("Nova Comissão", "Favor Informar Nova % Comissão"));
+                string resposta = await DisplayPromptAsync("Nova Comissão", "Favor Informar Nova % Comissão");
+                if (resposta == null)
+                {
+                    return;
+                }
+                phsx = Convert.ToDouble(resposta);
 
             }
             catch
