@@ -25,11 +25,21 @@ namespace SysaVan
 
         private async void LerJson()
         {
-            var content = await _client.GetStringAsync(Url);
-            var clientes = JsonConvert.DeserializeObject<List<ClientesJson>>(content);
+            try
+            {
+                var content = await _client.GetStringAsync(Url);
+                var clientes = JsonConvert.DeserializeObject<List<ClientesJson>>(content);
 
-            foreach (var cli in clientes)
-                Console.WriteLine(cli.ID + " - " + cli.Nome);
+                if (clientes == null)
+                    return;
+
+                foreach (var cli in clientes)
+                    Console.WriteLine(cli.ID + " - " + cli.Nome);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+            }
         }
 
         /// <summary>
