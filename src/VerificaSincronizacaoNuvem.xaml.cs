@@ -115,11 +115,29 @@ namespace SysaVan
             IdCargaNova = "0";
             IdPraca = "0";
             string uri = DominioPadrao + "/gerajsoncarga.php?id=" + IdVendedor;
-            string recebeDados = await _client.GetStringAsync(uri);
+            string recebeDados;
+            try
+            {
+                recebeDados = await _client.GetStringAsync(uri);
+            }
+            catch
+            {
+                VoltaTelaInicial();
+                return;
+            }
 
             if (recebeDados != "null")
             {
-                List<ImportarNuvem.CargaJson> post = JsonConvert.DeserializeObject<List<ImportarNuvem.CargaJson>>(recebeDados);
+                List<ImportarNuvem.CargaJson> post;
+                try
+                {
+                    post = JsonConvert.DeserializeObject<List<ImportarNuvem.CargaJson>>(recebeDados);
+                }
+                catch
+                {
+                    VoltaTelaInicial();
+                    return;
+                }
 
                 // When several loads share a status, the last one in the list wins. IdPraca is
                 // taken from each entry, so it ends up as the last entry's route.
