@@ -79,6 +79,8 @@ namespace SysaVan.ViewModel
             // The area code is appended to the URL as it is, without encoding.
             string firebaseURL = DominioPadrao + "/gerajsonfixopedidos.php" + "?id=" + pracacodigo;
 
+            try
+            {
             var dadosfirebase = await _client.GetStringAsync(firebaseURL);
 
             // The server sends the literal text "null" when there are no orders; the list is then
@@ -115,6 +117,11 @@ namespace SysaVan.ViewModel
                         CorFundo = CorAtual
                     });
                 }
+            }
+            }
+            catch (Exception)
+            {
+                // A network or parse failure leaves the list empty.
             }
 
         }
