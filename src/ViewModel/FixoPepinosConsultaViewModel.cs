@@ -61,6 +61,8 @@ namespace SysaVan.ViewModel
             // change notification.
             ItemsDaLista = new ObservableCollection<FixoPepinosConsulta>();
 
+            try
+            {
             content = await _client.GetStringAsync(urlvai);
             // The server sends the literal text "null" when there are no rows, so that case leaves
             // the list empty.
@@ -83,6 +85,11 @@ namespace SysaVan.ViewModel
 
                 }
 
+            }
+            }
+            catch (Exception)
+            {
+                // A failed request or an unreadable reply leaves the list empty.
             }
         }
 
