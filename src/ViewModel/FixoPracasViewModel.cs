@@ -58,7 +58,14 @@ namespace SysaVan.ViewModel
 
             ItemsDaLista = new ObservableCollection<FixoPracas>();
 
-            content = await _client.GetStringAsync(urlvai);
+            try
+            {
+                content = await _client.GetStringAsync(urlvai);
+            }
+            catch (HttpRequestException)
+            {
+                return;
+            }
             // A literal "null" reply means no regions, so nothing is added.
             if (content != "null")
             {
