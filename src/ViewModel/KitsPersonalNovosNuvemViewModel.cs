@@ -48,7 +48,15 @@ namespace SysaVan.ViewModel
             ItemsDaLista = new ObservableCollection<KitsPersonalNovosNuvem>();
 
             string urlvai = DominioPadrao + "/gerajsonkitpersonanovo.php?id=" + IdVendedor;
-            var content = await _client.GetStringAsync(urlvai);
+            string content;
+            try
+            {
+                content = await _client.GetStringAsync(urlvai);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             // A literal "null" reply means no new kits.
             if (content != "null")
             {
