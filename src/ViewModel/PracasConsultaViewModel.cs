@@ -85,6 +85,13 @@ namespace SysaVan.ViewModel
                     });
                 }
             }
+            fb2.Close();
+            fb2.Dispose();
+            cmd2.Dispose();
+            t.Commit();
+            t.Dispose();
+            conn.Close();
+            conn.Dispose();
 
 
         }
