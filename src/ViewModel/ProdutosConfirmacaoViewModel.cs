@@ -169,10 +169,9 @@ namespace SysaVan.ViewModel
                                         {
                                             item_tabela_existe = "SIM";
                                             double prevenda = it.valor_unit;
-                                            // Turning the number into text and swapping "." for
-                                            // "," means the parse depends on the device culture;
-                                            // on a "," decimal culture 12.5 reads back as 12.5.
-                                            pe = Convert.ToDouble(prevenda.ToString().Replace(".", ","));
+                                            // The number is used as is, so the price does not
+                                            // depend on the device culture; 12.5 stays 12.5.
+                                            pe = prevenda;
                                             using (SQLiteConnection con15 = new SQLiteConnection(classeconexao.bancosqlite, true))
                                             {
                                                 // With exactly one load row, the catalogue price is
@@ -185,7 +184,7 @@ namespace SysaVan.ViewModel
                                                     foreach (var psqq in psq)
                                                     {
                                                         prevenda = psqq.preco;
-                                                        double vrpreco = Convert.ToDouble(prevenda.ToString().Replace(".", ","));
+                                                        double vrpreco = prevenda;
                                                         if (vrpreco > pe)
                                                         {
                                                             pe = vrpreco;
@@ -208,7 +207,7 @@ namespace SysaVan.ViewModel
                                             {
                                                 item_tabela_existe = "SIM";
                                                 double prevenda = prod.preco;
-                                                pe = Convert.ToDouble(prevenda.ToString().Replace(".", ","));
+                                                pe = prevenda;
                                             }
                                             con13.Dispose();
                                         }
@@ -246,7 +245,7 @@ namespace SysaVan.ViewModel
                                             {
 
                                                 double prevenda = psqq.preco;
-                                                pe = Convert.ToDouble(prevenda.ToString().Replace(".", ","));
+                                                pe = prevenda;
                                             }
                                             con15.Dispose();
                                         }
