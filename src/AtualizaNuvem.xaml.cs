@@ -204,7 +204,7 @@ namespace SysaVan
                             // A DominioNuvem of 5 characters or fewer is ignored in favour of the
                             // default. With several config rows, the last one read wins for both
                             // domain and vendor.
-                            if (item.DominioNuvem.Length > 5)
+                            if (item.DominioNuvem?.Length > 5)
                             {
                                 DominioPadrao = item.DominioNuvem;
                             }

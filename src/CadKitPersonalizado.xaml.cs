@@ -176,7 +176,7 @@ namespace SysaVan
                             IdVendedor = (conf.id_vendedor).ToString();
                             // A cloud domain of five characters or fewer is ignored and the
                             // default domain is kept.
-                            if (conf.DominioNuvem.Length > 5)
+                            if (conf.DominioNuvem?.Length > 5)
                             {
                                 DominioPadrao = conf.DominioNuvem;
                             }

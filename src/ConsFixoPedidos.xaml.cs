@@ -91,9 +91,9 @@ namespace SysaVan
             foreach (var dados in tabelaipdados.ToList())
             {
                 // A stored domain replaces the default only when it is longer than 5 characters.
-                // If several rows qualify, the last one wins. A null DominioNuvem would throw
-                // here.
-                if (dados.DominioNuvem.Length>5)
+                // If several rows qualify, the last one wins. A null DominioNuvem keeps the
+                // default.
+                if (dados.DominioNuvem?.Length>5)
 			    {
                     DominioPadrao = dados.DominioNuvem;
             		}                

@@ -520,7 +520,7 @@ namespace SysaVan
             foreach (var settings in f.ToList())
             {
                 IdVendedorResumo = settings.id_vendedor.ToString();
-                if (settings.DominioNuvem.Length > 5)
+                if (settings.DominioNuvem?.Length > 5)
                 {
                     DominioResumo = settings.DominioNuvem;
                 }
@@ -575,7 +575,7 @@ namespace SysaVan
                     IdVendedor = settings.id_vendedor.ToString();
                     // A stored domain of 5 characters or fewer is treated as not set, and the
                     // default domain is kept.
-                    if (settings.DominioNuvem.Length > 5)
+                    if (settings.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = settings.DominioNuvem;
                     }
@@ -750,7 +750,7 @@ namespace SysaVan
             foreach (var settings in config.ToList())
             {
                 IdVendedor = settings.id_vendedor.ToString();
-                if (settings.DominioNuvem.Length > 5)
+                if (settings.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = settings.DominioNuvem;
                 }
@@ -2167,7 +2167,7 @@ namespace SysaVan
                         foreach (var settings in config.ToList())
                         {
                             IdVendedor = settings.id_vendedor.ToString();
-                            if (settings.DominioNuvem.Length > 5)
+                            if (settings.DominioNuvem?.Length > 5)
                             {
                                 DominioPadrao = settings.DominioNuvem;
                             }

@@ -270,7 +270,7 @@ namespace SysaVan
                 {
                     // A configured domain is used only when it is longer than five characters; the
                     // seller id comes from the last config row.
-                    if (item.DominioNuvem.Length > 5)
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;
                     }
@@ -452,7 +452,7 @@ namespace SysaVan
 
                 foreach (var item in consqlite.Query<Conexao.config_sistema>("select * from config_sistema").ToList())
                 {
-                    if (item.DominioNuvem.Length > 5)
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;
                     }

@@ -209,8 +209,8 @@ namespace SysaVan
             foreach (var con in resultadoconsultaconfig)
             {
                 // A configured domain shorter than 6 characters is ignored and the default is
-                // kept. A null DominioNuvem would throw here.
-                if (con.DominioNuvem.Length > 5)
+                // kept, as it is for a null DominioNuvem.
+                if (con.DominioNuvem?.Length > 5)
                 {
                     this.DominioPadrao = con.DominioNuvem;
                 }

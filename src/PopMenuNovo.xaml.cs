@@ -133,7 +133,7 @@ namespace SysaVan
                 // A configured domain shorter than six characters is ignored in favour of the
                 // default; with several config rows, the last one wins for both domain and vendor
                 // id.
-                if (config.DominioNuvem.Length > 5)
+                if (config.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = config.DominioNuvem;
                 }

@@ -41,9 +41,8 @@ namespace SysaVan
                 {
                    
                     // Only a stored domain longer than five characters replaces the default. A
-                    // null DominioNuvem throws here, and the catch below then skips the server
-                    // call.
-                    if (item.DominioNuvem.Length > 5)
+                    // null DominioNuvem keeps the default.
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;                   
                     }

@@ -48,9 +48,7 @@ namespace SysaVan
                 CadConfigVazio = "NAO";
                 IdVendedor = ss.id_vendedor.ToString();
                 FinalizadaViagem = ss.ViagemFinalizada;
-                // Throws if DominioNuvem is null. The throw is not caught here, so the page
-                // constructor fails.
-                if (ss.DominioNuvem.Length > 5)
+                                if (ss.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = ss.DominioNuvem;
                 }

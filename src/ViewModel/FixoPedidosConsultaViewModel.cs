@@ -65,7 +65,7 @@ namespace SysaVan.ViewModel
             {
                 // A configured domain longer than 5 characters replaces the default; with several
                 // config rows the last valid one wins.
-                if (conconf.DominioNuvem.Length > 5)
+                if (conconf.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = conconf.DominioNuvem;
                 }

@@ -45,9 +45,9 @@ namespace SysaVan.ViewModel
             // id "0" are used.
             foreach (Conexao.config_sistema reg_sistema in con.consqlite.Query<Conexao.config_sistema>("select * from config_sistema"))
             {
-                // Domains of five characters or fewer keep the default, and a null DominioNuvem
-                // would throw here.
-                if (reg_sistema.DominioNuvem.Length > 5)
+                // Domains of five characters or fewer keep the default, and so does a null
+                // DominioNuvem.
+                if (reg_sistema.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = reg_sistema.DominioNuvem;
                 }

@@ -47,7 +47,7 @@ namespace SysaVan.ViewModel
                 IdVendedor = reg_sistema.id_vendedor.ToString();
                 // Only a domain longer than five characters replaces the default; a null value
                 // would throw.
-                if (reg_sistema.DominioNuvem.Length > 5)
+                if (reg_sistema.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = reg_sistema.DominioNuvem;
                 }
