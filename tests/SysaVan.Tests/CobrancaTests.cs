@@ -277,6 +277,9 @@ namespace SysaVan.Tests
 
             Assert.Contains("=== FechamentoPedido", tela);
             Assert.Equal((3.0, 1.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
+            Passo("back");
+            Passo("tap Atualizar o Fechamento");
+            Assert.Equal((3.0, 1.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
         }
 
         [Fact]
@@ -557,7 +560,14 @@ namespace SysaVan.Tests
 
             Assert.Equal((6.0, 6.0), (Itens501()[0].quantconferida, Itens501()[0].quantvendida));
             using (var banco = cel.Banco())
+            {
                 Assert.Equal(1, banco.Table<Conexao.itens_carga>().Single().quant_nao_reg_ped);
+                banco.Execute("update itenspedido set quantbrinde = 1, quantvendida = 5 where idgrade = 100");
+            }
+            Passo("item 0");
+            Passo("check RadiButonEntregue");
+            Passo("type EditQuantidade 7");
+            Assert.Equal((7.0, 6.0), (Itens501()[0].quantconferida, Itens501()[0].quantvendida));
         }
 
         [Fact]

@@ -17,7 +17,8 @@ namespace SysaVan.Tests
         [Fact]
         public void J43_ImportaCargaNovaEFechaOApp()
         {
-            cel.Config(c => { c.id_vendedor = 7; c.DominioNuvem = nuvem.Endereco; c.IdBkpSeg = 4; });
+            using var outra = new Nuvem(d => d["pedidos"][1]["IdCliente"] = "599");
+            cel.Config(c => { c.id_vendedor = 7; c.DominioNuvem = outra.Endereco; c.IdBkpSeg = 4; });
             using (var banco = cel.Banco())
             {
                 banco.CreateTable<Conexao.pedido>();
@@ -34,6 +35,7 @@ namespace SysaVan.Tests
                 Assert.Equal(new[] { "790 PEPINO", "801 CONFIRMADO", "802 CONFIRMADO" }, banco.Table<Conexao.pedido>().ToList().Select(p => p.idpedidofirebird + " " + p.status).OrderBy(x => x));
                 Assert.Equal(new[] { "101 CONFIRMADO", "102 DIGITADO" }, banco.Table<Conexao.carga>().ToList().Select(c => c.Id_firebird + " " + c.Status).OrderBy(x => x));
                 Assert.Equal(3, banco.Table<Conexao.clientes>().Count());
+                Assert.Equal(0, banco.Table<Conexao.pedido>().Single(p => p.idpedidofirebird == 802).idcliente);
                 Assert.Equal(new[] { "KIT VERAO", "PADRAO" }, banco.Table<Conexao.kit_personalizados>().ToList().Select(k => k.identificacao_kit).OrderBy(x => x));
                 var config = banco.Table<Conexao.config_sistema>().Single();
                 Assert.Equal("NAO", config.ViagemFinalizada);
