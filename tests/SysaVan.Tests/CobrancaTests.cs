@@ -598,7 +598,7 @@ namespace SysaVan.Tests
             Passo("tap Voltar Sem Atualizar");
             Passo("type EditPesquisaproduto 654321");
             Passo("tap Avançar");
-            // ResumoFechamentoPedido.3 builds the "Avançar" frame hidden: it is shown as the layout would.
+            // ResumoFechamentoPedido.Tela.cs builds the "Avançar" frame hidden: it is shown as the layout would.
             cel.Revela("btresumo", 2);
             var tela = Passo("tap Avançar");
             Assert.Contains("=== PagamentoFechamento", tela);
