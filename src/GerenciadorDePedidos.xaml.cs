@@ -24,7 +24,7 @@ namespace SysaVan
     {
         Conexao classeconexao = new Conexao();
         readonly HttpClient _client = new HttpClient();
-        string statuspedido, idpedidoselecionado, idclienteselecionado, nomecliente, idpedidosqlite, statusatual, idvendedorconfig, DominioPadrao, statuspedidodeletado, statusrecebdeletado,layouttela;
+        string statuspedido, idpedidoselecionado, idclienteselecionado, nomecliente, idpedidosqlite, statusatual, idvendedorconfig, DominioPadrao, statuspedidodeletado,layouttela;
         /// <summary>
         /// tipo is expected to be "DIGITADO" or "CONFIRMADO". Any other value leaves BindingContext
         /// unset and the list empty.

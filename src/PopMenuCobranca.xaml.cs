@@ -24,7 +24,6 @@ namespace SysaVan
         private readonly HttpClient _client = new HttpClient();
         private string DominioPadrao;
         private string statuspedidodeletado;
-        private string statusrecebdeletado;
         public PopMenuCobranca(string codigopedido, string nomedocliente, string idcliente, string pedidofinalizado,string status,string idpedsqlite)
 		{
 			InitializeComponent();
