@@ -24,7 +24,6 @@ namespace SysaVan
         private readonly HttpClient _client = new HttpClient();
         private string DominioPadrao;
         private string statuspedidodeletado;
-        private string statusrecebdeletado;
         public PopMenuCobranca(string codigopedido, string nomedocliente, string idcliente, string pedidofinalizado,string status,string idpedsqlite)
 		{
 			InitializeComponent();
@@ -270,7 +269,7 @@ namespace SysaVan
                 {
                     // A configured domain is used only when it is longer than five characters; the
                     // seller id comes from the last config row.
-                    if (item.DominioNuvem.Length > 5)
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;
                     }
@@ -452,7 +451,7 @@ namespace SysaVan
 
                 foreach (var item in consqlite.Query<Conexao.config_sistema>("select * from config_sistema").ToList())
                 {
-                    if (item.DominioNuvem.Length > 5)
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;
                     }
@@ -480,7 +479,7 @@ namespace SysaVan
 
         private async void confirmastatusrecebimentodeletado(string recebmult)
         {
-            statusrecebdeletado = "NAO";
+            var statusrecebdeletado = "NAO";
             using (var consqlite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 try

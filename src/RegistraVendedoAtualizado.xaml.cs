@@ -41,9 +41,8 @@ namespace SysaVan
                 {
                    
                     // Only a stored domain longer than five characters replaces the default. A
-                    // null DominioNuvem throws here, and the catch below then skips the server
-                    // call.
-                    if (item.DominioNuvem.Length > 5)
+                    // null DominioNuvem keeps the default.
+                    if (item.DominioNuvem?.Length > 5)
                     {
                         DominioPadrao = item.DominioNuvem;                   
                     }
@@ -67,9 +66,11 @@ namespace SysaVan
             string link = DominioPadrao+ "/registravendedoratualizado.php?idvendedor=" + idvendedorconfig;
 
             string content;
+            List<RespostaOperacao> teste = null;
             try
             {
                 content = await _client.GetStringAsync(link);
+                teste = JsonConvert.DeserializeObject<List<RespostaOperacao>>(content);
             }
             catch
             {
@@ -77,9 +78,8 @@ namespace SysaVan
                 content = "null";
             }
 
-            if (content != "null")
+            if (content != "null" && teste != null)
             {
-                List<RespostaOperacao> teste = JsonConvert.DeserializeObject<List<RespostaOperacao>>(content);
 
 
                 // Each element triggers one PopAsync. An empty array leaves this page open.

@@ -65,7 +65,7 @@ namespace SysaVan.ViewModel
             {
                 // A configured domain longer than 5 characters replaces the default; with several
                 // config rows the last valid one wins.
-                if (conconf.DominioNuvem.Length > 5)
+                if (conconf.DominioNuvem?.Length > 5)
                 {
                     DominioPadrao = conconf.DominioNuvem;
                 }
@@ -79,6 +79,8 @@ namespace SysaVan.ViewModel
             // The area code is appended to the URL as it is, without encoding.
             string firebaseURL = DominioPadrao + "/gerajsonfixopedidos.php" + "?id=" + pracacodigo;
 
+            try
+            {
             var dadosfirebase = await _client.GetStringAsync(firebaseURL);
 
             // The server sends the literal text "null" when there are no orders; the list is then
@@ -115,6 +117,11 @@ namespace SysaVan.ViewModel
                         CorFundo = CorAtual
                     });
                 }
+            }
+            }
+            catch (Exception)
+            {
+                // A network or parse failure leaves the list empty.
             }
 
         }

@@ -277,6 +277,9 @@ namespace SysaVan.Tests
 
             Assert.Contains("=== FechamentoPedido", tela);
             Assert.Equal((3.0, 1.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
+            Passo("back");
+            Passo("tap Atualizar o Fechamento");
+            Assert.Equal((3.0, 1.0), (Itens501()[0].quantvendida, Itens501()[0].quantdevolvida));
         }
 
         [Fact]
@@ -486,9 +489,10 @@ namespace SysaVan.Tests
             Assert.Contains("Total Restante\nR$ 104,00", Passo("tab 2"));
             Passo("type EditDinheiro 8000");
 
-            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("tap Confirmar"));
+            Assert.Contains("Deseja fechar o pedido com pepino?", Passo("tap Confirmar"));
+            Assert.Contains("=== PerguntaPedidoNovoAutomatico", Passo("Sim"));
 
-            Assert.Equal(("FECHADO", 80.0), (Pedido501().status, Pedido501().totaldinheiro));
+            Assert.Equal(("PEPINO", 24.0, 80.0), (Pedido501().status, Pedido501().totalpepino, Pedido501().totaldinheiro));
             using (var banco = cel.Banco())
             {
                 var recebimento = banco.Table<Conexao.recebimentomult>().Single();
@@ -556,7 +560,14 @@ namespace SysaVan.Tests
 
             Assert.Equal((6.0, 6.0), (Itens501()[0].quantconferida, Itens501()[0].quantvendida));
             using (var banco = cel.Banco())
+            {
                 Assert.Equal(1, banco.Table<Conexao.itens_carga>().Single().quant_nao_reg_ped);
+                banco.Execute("update itenspedido set quantbrinde = 1, quantvendida = 5 where idgrade = 100");
+            }
+            Passo("item 0");
+            Passo("check RadiButonEntregue");
+            Passo("type EditQuantidade 7");
+            Assert.Equal((7.0, 6.0), (Itens501()[0].quantconferida, Itens501()[0].quantvendida));
         }
 
         [Fact]
@@ -587,7 +598,7 @@ namespace SysaVan.Tests
             Passo("tap Voltar Sem Atualizar");
             Passo("type EditPesquisaproduto 654321");
             Passo("tap Avançar");
-            // ResumoFechamentoPedido.3 builds the "Avançar" frame hidden: it is shown as the layout would.
+            // ResumoFechamentoPedido.Tela.cs builds the "Avançar" frame hidden: it is shown as the layout would.
             cel.Revela("btresumo", 2);
             var tela = Passo("tap Avançar");
             Assert.Contains("=== PagamentoFechamento", tela);
