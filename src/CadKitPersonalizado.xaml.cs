@@ -311,7 +311,7 @@ namespace SysaVan
                         }
                         // The kit item takes the price found in itens_carga, not the server price.
                         // If no carga row exists, it is 0.
-                        string valoritempedido = (valorprodutoprecarregado).ToString().Replace(".", ",");
+                        string valoritempedido = (valorprodutoprecarregado).ToString();
                         string quantitempedido = (data.QuantPorKit).ToString().Replace(".", ",");
                         con.AbrirConSqLite();
                         con.consqlite.CreateTable<Conexao.itens_kit_personalizado>();
@@ -438,7 +438,7 @@ namespace SysaVan
                         { 
                             valoritemprecarregado = itc.valor_unit; 
                         }
-                        string valoritempedido = (valoritemprecarregado).ToString().Replace(".", ",");
+                        string valoritempedido = (valoritemprecarregado).ToString();
                         string quantitempedido = resultado;
                         con.AbrirConSqLite();
                         con.consqlite.CreateTable<Conexao.itens_kit_personalizado>();

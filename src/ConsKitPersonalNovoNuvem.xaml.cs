@@ -238,7 +238,7 @@ namespace SysaVan
             itemKit.Id_produto = item.IdProduto;
             itemKit.quant_por_kit = Convert.ToDouble(item.QuantPorKit.ToString().Replace(".", ","));
             itemKit.Id_grade = item.IdGrade;
-            itemKit.valor_unit = Convert.ToDouble(valorUnitario.ToString().Replace(".", ","));
+            itemKit.valor_unit = valorUnitario;
             itemKit.codbarras = item.codbarras;
             itemKit.descricaoproduto = item.descricaoprod;
             classeconexao.consqlite.Insert(itemKit);
@@ -255,7 +255,7 @@ namespace SysaVan
             // nothing. A kit quantity of 3 becomes 3.0 on the load.
             itemCarga.quant_na_Carga = Convert.ToDouble(item.QuantPorKit.ToString().Replace(".", ","));
             itemCarga.Id_grade = item.IdGrade;
-            itemCarga.valor_unit = Convert.ToDouble(item.preco.ToString().Replace(".", ","));
+            itemCarga.valor_unit = item.preco;
             itemCarga.id_carga_firebird = idcargausar;
             classeconexao.consqlite.Insert(itemCarga);
         }

@@ -2032,7 +2032,7 @@ namespace SysaVan
 
 
                         }
-                        string valorunittransfk = PrecoTransf.ToString().Replace(".", ",");
+                        string valorunittransfk = PrecoTransf.ToString();
                         string quantporkittransfk = itenskit.QuantPorKit.ToString().Replace(".", ",");
 
                         con.AbrirConSqLite();
