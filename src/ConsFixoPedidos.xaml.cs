@@ -100,10 +100,17 @@ namespace SysaVan
             }
                         
             string URI = DominioPadrao+"/gerajsonfixoitenspedido.php?id=" + codigopedido;
-            // GetStringAsync throws on network failure or a non-success status. Since this is an
-            // async void handler, the exception is not caught here and the PDF page is never
-            // opened.
-            string json = await _client.GetStringAsync(URI);
+            // GetStringAsync throws on network failure or a non-success status. The PDF page is then
+            // not opened.
+            string json;
+            try
+            {
+                json = await _client.GetStringAsync(URI);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             // The server answers with the literal text "null" when there are no items. In that
             // case the receipt goes out with the header and the closing rule only.
             if (json != "null")
