@@ -23,7 +23,6 @@ namespace SysaVan
         /// </summary>
         private void comprovante59linhas()
         {
-            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             textodocomprovanteinicio = "";
             textodocomprovante = "\u001B!\0" + nomedaempresa + Environment.NewLine + "NOVO PEDIDO" + Environment.NewLine + "Vendedor:" + nomevendedornosistema + Environment.NewLine + "Pedido: " + codigopedido + Environment.NewLine + idClienteNoPedido + nomeclientenopedido + Environment.NewLine;
             textodocomprovante = textodocomprovante + "--------Items--------" + Environment.NewLine;
@@ -99,8 +98,8 @@ namespace SysaVan
 
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "T. Quant.: " + resultQuantidadeMenosexcluidos.ToString() + " / T. Itens : " + cont.ToString();
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "Total Pedido : " + resultquantidadevezespreco.ToString("C") + Environment.NewLine;
-                // dataretornoimpressao is padded to 10 characters above. Only its first 10
-                // characters are printed.
+                // dataretornoimpressao is padded to 10 characters before the receipts are built.
+                // Only its first 10 characters are printed.
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "\u001B!0" + "RETORNO" + Environment.NewLine + dataretornoimpressao.Substring(0, 10);
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + "\u001B!\0" + "*** Saldo Devedor ***" + Environment.NewLine + (valortotalpepinosataulizado).ToString("C") + Environment.NewLine;
                 textodocomprovantefim = textodocomprovantefim + Environment.NewLine + observacaopadraosac;
@@ -140,7 +139,6 @@ namespace SysaVan
         /// </summary>
         private void comprovante80linhas()
         {
-            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             using (SQLiteConnection conn = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 conn.CreateTable<Conexao.praca>();

@@ -14,7 +14,6 @@ namespace SysaVan
     {
         private void comprovante80linhasGrande()
         {
-            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             using (var clientesSQLite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 // CreateTable makes sure the table exists, so the query does not fail on a fresh
@@ -243,7 +242,6 @@ namespace SysaVan
         /// </summary>
         private void comprovante80linhasGrandeVDT()
         {
-            dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
             using (var clientesSQLite = new SQLiteConnection(classeconexao.bancosqlite))
             {
                 clientesSQLite.CreateTable<Conexao.praca>();
@@ -566,6 +564,9 @@ namespace SysaVan
                     // This must run before the receipt builders, because they print
                     // valortotalpepinosataulizado.
                     geravalortotalpepinosparareceberatualizado();
+                    // The receipts print the first 10 characters of the return date: "Erro Data" or
+                    // no order row would be shorter.
+                    dataretornoimpressao = (dataretornoimpressao ?? "").PadRight(10);
 
                     // Only "59", "80G" and "80GVDT" pick their own layout. Any other value uses
                     // the standard 80 layout.
