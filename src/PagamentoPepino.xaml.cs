@@ -683,24 +683,10 @@ namespace SysaVan
 
                 deletapgtoexistentes();
 
-                // For each kind of payment, existing rows are deleted before the new one is
-                // inserted, so a group keeps at most one row per kind. A kind left at zero keeps
-                // no stored row.
+                // The stored rows of every kind are deleted above, so a group keeps at most one
+                // row per kind, and a kind left at zero keeps no stored row.
                 if (valordinheiro > 0)
                 {
-                    con.AbrirConSqLite();
-                    con.consqlite.CreateTable<Conexao.dinheiro>();
-
-                    List<Conexao.dinheiro> listapgtodinheiro = con.consqlite.Query<Conexao.dinheiro>("select * from dinheiro where numeroorigem = ? and origem like 'RECEBIMENTO'", idrecebmult);
-
-                    foreach (Conexao.dinheiro ditem in listapgtodinheiro)
-                    {
-                        con.AbrirConSqLite();
-                        Conexao.dinheiro deletadinheiro = con.consqlite.Get<Conexao.dinheiro>(ditem.Id);
-
-                        con.consqlite.Delete(deletadinheiro);
-                    }
-
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.dinheiro>();
 
@@ -730,19 +716,6 @@ namespace SysaVan
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.cheque>();
 
-                    List<Conexao.cheque> listapgtocheque = con.consqlite.Query<Conexao.cheque>("select * from cheque where numeroorigem = ? and origem like 'RECEBIMENTO'", idrecebmult);
-
-                    foreach (Conexao.cheque chitem in listapgtocheque)
-                    {
-                        con.AbrirConSqLite();
-                        Conexao.cheque deletacheque = con.consqlite.Get<Conexao.cheque>(chitem.Id);
-
-                        con.consqlite.Delete(deletacheque);
-                    }
-
-                    con.AbrirConSqLite();
-                    con.consqlite.CreateTable<Conexao.cheque>();
-
                     Conexao.cheque CHEQUE = new Conexao.cheque();
 
                     CHEQUE.valor = valorcheque;
@@ -764,19 +737,6 @@ namespace SysaVan
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.cartaobancario>();
 
-                    List<Conexao.cartaobancario> listapgtocartao = con.consqlite.Query<Conexao.cartaobancario>("select * from cartaobancario where numeroorigem = ? and origem like 'RECEBIMENTO'", idrecebmult);
-
-                    foreach (Conexao.cartaobancario caitem in listapgtocartao)
-                    {
-                        con.AbrirConSqLite();
-                        Conexao.cartaobancario deletacartao = con.consqlite.Get<Conexao.cartaobancario>(caitem.Id);
-
-                        con.consqlite.Delete(deletacartao);
-                    }
-
-                    con.AbrirConSqLite();
-                    con.consqlite.CreateTable<Conexao.cartaobancario>();
-
                     Conexao.cartaobancario CARTAO = new Conexao.cartaobancario();
 
                     CARTAO.valor = valorcartao;
@@ -795,19 +755,6 @@ namespace SysaVan
 
                 if (valordeposito > 0)
                 {
-                    con.AbrirConSqLite();
-                    con.consqlite.CreateTable<Conexao.depositobancario>();
-
-                    List<Conexao.depositobancario> listapgtodeposito = con.consqlite.Query<Conexao.depositobancario>("select * from depositobancario where numeroorigem = ? and origem like 'RECEBIMENTO'", idrecebmult);
-
-                    foreach (Conexao.depositobancario deitem in listapgtodeposito)
-                    {
-                        con.AbrirConSqLite();
-                        Conexao.depositobancario deletadeposito = con.consqlite.Get<Conexao.depositobancario>(deitem.Id);
-
-                        con.consqlite.Delete(deletadeposito);
-                    }
-
                     con.AbrirConSqLite();
                     con.consqlite.CreateTable<Conexao.depositobancario>();
 
