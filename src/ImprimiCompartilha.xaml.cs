@@ -59,10 +59,6 @@ namespace SysaVan
         Double ComprovanteFechamentoPepino;
         Double totalreceber;
 
-        string TextoTesteImprimir01;
-        string TextoTesteImprimiProd;
-        string TextoTesteImprimir02;
-
         public string TextToPrint { get; set; } = "\n" + "--------------------------------";
 
         IDisposable _perifDisposable;
@@ -111,47 +107,6 @@ namespace SysaVan
             {
                 labelstatusprint.Text = "Vazio";
             }
-
-            TextoTesteImprimir01 = "VALLEZA\n"
-+"NOVO PEDIDO\n"
-+"Praca:AMAZONAS\n"
-+"Vendedor:LOJA\n"
-+"Pedido: 1006\n"
-+"CLI AMAZONAS 03\n"
-+"-------------------- - Items----------------------\n"
-+"Produto / Quant / V.Unit\n"
-+"------------------------------------------------\n";
-
-            TextoTesteImprimiProd = "1080 - CONJUNTO FETICHE  / 03 / 14,19\n"
-+"1090 - CONJUNTO FETICHA  / 03 / 11,19\n"
-+"1080 - TANGA FETICHE  / 03 / 9,19\n";
-
-            TextoTesteImprimir02 = "RETORNO\n29-12-2022\n"
-+"Valor De Pepino\n"
-+"R$ 28,00\n"
-+"Comissão Vendedora\n"
-+"Vendas até R$300,00 - 30%\n"
-+"Vendas de R$300,00 até R$600,00 - 35%\n"
-+"Vendas acima de R$600,00 - 40%\n"
-+"------------------------------------------\n"
-+"                  Canhoto                 \n"
-+"Praca:AMAZONAS\n"
-+"Dados Do Pedido :1006\n"
-+"CLI AMAZONAS 03\n"
-+"Endereco : \n"
-+"RUA 03 - 3\n"
-+"BAIRRO 03-AMATURÁ\n"
-+"Referencia : \n"
-+"T. Quant.: 10 / T. Itens : 3\n"
-+"Total Pedido : R$ 67,47\n"
-+"Data Retorno : 29/12/2022 \n"
-+"Valor De Pepino\n"
-+"R$ 28,00\n"
-+"\n"
-+"\n"
-+"Ass.:____________________________\n"
-+"\n"
-+"\n";
         }
         private void GetDeviceList()
         {
