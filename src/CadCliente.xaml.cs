@@ -454,9 +454,9 @@ namespace SysaVan
                                         
                                         if (SalvaLocalizacaoCliente == "SIM")
                                         {
-                                            // This call is not awaited, so the location is written
-                                            // while the order update and navigation go on.
-                                            SalvaLocalizacaoClientePorGps(dadocliente.Id);
+                                            // Awaited, so the page is still shown (OnDisappearing
+                                            // would cancel the request) until the location is written.
+                                            await SalvaLocalizacaoClientePorGps(dadocliente.Id);
                                         }
                                     }
                                     catch
@@ -543,7 +543,7 @@ namespace SysaVan
                 await DisplayAlert("Atenção!", "Favor verificar nome, número do endereço ou CPF.", "OK");
             }
         }
-        private async void SalvaLocalizacaoClientePorGps(int codcliusar)
+        private async Task SalvaLocalizacaoClientePorGps(int codcliusar)
         {
             try
             {
