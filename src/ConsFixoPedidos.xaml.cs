@@ -145,7 +145,7 @@ namespace SysaVan
                         quantidadeconferidaimprimir = itensatuaisjsonlista.Quantidade.ToString();
                     }
                     valorunit=itensatuaisjsonlista.ValorItem.ToString().Replace(".",",");
-                    double valoritemconvertido = Convert.ToDouble(valorunit);
+                    double valoritemconvertido = Convert.ToDouble(valorunit, System.Globalization.CultureInfo.GetCultureInfo("pt-BR"));
                     textodocomprovantePDF = textodocomprovantePDF + Environment.NewLine + descricaoproduto + " " + quantidadeconferidaimprimir + " " +
                     valoritemconvertido.ToString("C");
                 }

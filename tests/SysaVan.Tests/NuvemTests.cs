@@ -240,8 +240,10 @@ namespace SysaVan.Tests
             }
         }
 
-        [Fact]
-        public void J59_CompartilhaPedidoDeOutraPracaEmPdf()
+        [Theory]
+        [InlineData("pt-BR", "89,90")]
+        [InlineData("en-US", "89.90")]
+        public void J59_CompartilhaPedidoDeOutraPracaEmPdf(string cultura, string valor)
         {
             cel.Config(c => { c.id_vendedor = 7; c.DominioNuvem = nuvem.Endereco; });
             using (var banco = cel.Banco())
@@ -250,6 +252,7 @@ namespace SysaVan.Tests
                 banco.Insert(new Conexao.config_comissao { NomeEmpresa = "LOJA EXEMPLO" });
             }
             cel.Liga();
+            cel.Telefone.Laco.Send(_ => System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(cultura), null);
             cel.Comando("tap Menu");
 
             Assert.Contains("item 0) CENTRO", cel.Comando("tap Pedidos Fixos"));
@@ -261,7 +264,7 @@ namespace SysaVan.Tests
 
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(Path.Combine(cel.Casa, "outbox", "pedido.pdf"));
             var texto = string.Concat(pdf.GetPages().Select(p => p.Text));
-            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "30101 - CAMISETA BASICA M------- 03", "30301 - CALCA JEANS 42---------- 01", "89,90", "RETORNO2024-12-01", "Retorno2024-12-01" })
+            foreach (var parte in new[] { "LOJA EXEMPLO", "Praca:CENTRO", "Vendedor:JOAO VENDEDOR", "Pedido: 801", "30101 - CAMISETA BASICA M------- 03", "30301 - CALCA JEANS 42---------- 01", valor, "RETORNO2024-12-01", "Retorno2024-12-01" })
                 Assert.Contains(parte, texto);
         }
 
