@@ -94,7 +94,7 @@ namespace SysaVan
                         var criarrecebi = new Conexao.contas_receber();
                         string var_valor = InfoPepino.Valor.ToString().Replace(".", ",");
                         criarrecebi.id_recebimento_firebird = Convert.ToInt32(InfoPepino.IdReceber);
-                        criarrecebi.valor = Convert.ToDouble(var_valor);
+                        criarrecebi.valor = Convert.ToDouble(var_valor, System.Globalization.CultureInfo.GetCultureInfo("pt-BR"));
                         criarrecebi.valor_quitado = 0;
                         criarrecebi.id_cliente_firebird = Convert.ToInt32(InfoPepino.IdCliente);
                         criarrecebi.numero_origem = 0;

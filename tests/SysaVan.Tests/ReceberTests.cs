@@ -234,6 +234,22 @@ namespace SysaVan.Tests
             using (var banco = cel.Banco()) Assert.Single(banco.Table<Conexao.clientes>());
         }
 
+        [Fact]
+        public void J38_ADotDecimalPhoneStoresTheSameValue()
+        {
+            using var nuvem = new Nuvem();
+            cel.Config(c => { c.DominioNuvem = nuvem.Endereco; c.id_vendedor = 7; });
+            cel.Liga();
+            cel.Telefone.Laco.Send(_ => System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US"), null);
+            cel.Comando("tap Pepino/Cheque");
+            cel.Comando("tap Outras Praças");
+            cel.Comando("item 0");
+            cel.Comando("item 0");
+            Assert.Contains("=== PagamentoPepino", cel.Comando("Sim"));
+            using (var banco = cel.Banco())
+                Assert.Equal(45.5, banco.Table<Conexao.contas_receber>().Single().valor);
+        }
+
         // Ana's two accounts received together in 9999999: 150 in cash and 30 by card.
         void Recebidas(Action<Conexao.config_sistema> ajuste)
         {
